@@ -1,0 +1,47 @@
+using System;
+using System.ComponentModel;
+using System.Security.Cryptography;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+
+namespace LORMELIA
+{
+    /// <summary>
+    /// Derives from Page, not imageBase. It therefore declares its own getString.
+    /// </summary>
+    public class frHideFrames : System.Web.UI.Page
+    {
+        protected string DynamicStyle;
+        protected System.Web.UI.HtmlControls.HtmlForm Form1;
+
+        #region Web Form Designer generated code
+        /// <summary>
+        /// Only Page_Load is attached. base.OnInit is not called.
+        /// </summary>
+        protected override void OnInit(EventArgs e)
+        {
+            //
+            // CODEGEN: Dieser Aufruf ist für den ASP.NET Web Form-Designer erforderlich.
+            //
+            this.Load += new System.EventHandler(this.Page_Load);
+        }
+
+        void InitializeComponent()
+        {
+        }
+        #endregion
+
+
+        protected void Page_Load(object sender, System.EventArgs e)
+        {
+        }
+
+        protected string getString(string ressource)
+        {
+            return "";
+        }
+    }
+}

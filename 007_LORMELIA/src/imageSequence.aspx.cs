@@ -1,0 +1,22 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using LORMELIA.Classes;
+
+
+namespace LORMELIA
+{
+	/// <summary>
+	/// Summary description for imageSequence.
+	/// </summary>
+	public class imageSequence : System.Web.UI.Page
+	{
+		protected void Page_Load(object sender, System.EventArgs e)
+		{
+		}
+	}
+}
