@@ -1,0 +1,15 @@
+#!/usr/bin/env bash
+# Starts one program or example by name: bash run.sh NAME [args]
+set -euo pipefail
+cd "$(dirname "$0")"
+source ./env.sh
+name="${1:-}"; shift || true
+case "$name" in
+	ptz) exe=examples/Ptz/bin/Release/net48/Ptz.exe ;;
+	gacutilsubst) exe=003_JalraVioBISGacUtilSubst/bin/Release/net48/gacutilsubst.exe ;;
+	*) echo "usage: bash run.sh ptz|gacutilsubst [args]" >&2; exit 2 ;;
+esac
+ensure_tools
+[ -f "$exe" ] || build_all >&2
+start_display
+exec mono "$exe" "$@"
