@@ -20,7 +20,7 @@ build_all() {
 start_display() {
 	if [ -z "${DISPLAY:-}" ]; then
 		Xvfb :99 -screen 0 1280x1024x24 >/dev/null 2>&1 &
-		trap "kill $! 2>/dev/null" EXIT
+		trap "kill $! 2>/dev/null || true" EXIT
 		export DISPLAY=:99
 		sleep 1
 	fi
