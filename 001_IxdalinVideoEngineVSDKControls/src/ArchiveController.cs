@@ -38,6 +38,13 @@ namespace Ixdalin.VideoEngine.VSDKControls
 		/// and GetCurrentPlaybackController returns null.
 		/// </summary>
 		private TristateBoolean		 _tbUsingTimeline	= TristateBoolean.NotTested;
+		/// <summary>
+		/// Playback controllers of the tile's own playback, of a timeline it is synchronized
+		/// with, and of a media export.
+		/// </summary>
+		private PlaybackController	 _playbackOwn		= null;
+		private PlaybackController	 _playbackTimeline	= null;
+		private PlaybackController	 _playbackRecording	= null;
 		private MediaSession		 _msOwn				= null;
 		private MediaSession		 _msTimeline		= null;
 		private MediaSession		 _msRecording		= null;
@@ -100,7 +107,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
 		protected override void DoReconnect( SharedDeviceProxy deviceProxyOld )
 		{
 			// take over archive caching objects
-            if (deviceProxyOld.ArchiveCreationState >= DeviceObjectCreationState.FindingTracks)
+            if (deviceProxyOld.ArchiveCreationState >= ArchiveState.SearchingTracks)
 			{
 				// Once the old proxy has reached track discovery, its archive, state and
 				// motion-detector flag are carried over, so the track list is not searched again.
@@ -947,7 +954,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
                 {
                     // start of track retrieval?
                     if(this.DeviceProxyObject == null || 
-                       this.DeviceProxyObject.ArchiveCreationState < DeviceObjectCreationState.FindingTracks)
+                       this.DeviceProxyObject.ArchiveCreationState < ArchiveState.SearchingTracks)
                         return -1;
 
                     // retrieve track
@@ -967,7 +974,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
                 {
                     // start of track retrieval?
                     if(this.DeviceProxyObject == null || 
-                        this.DeviceProxyObject.ArchiveCreationState < DeviceObjectCreationState.FindingTracks)
+                        this.DeviceProxyObject.ArchiveCreationState < ArchiveState.SearchingTracks)
                         return null;
 
                     // retrieve track
@@ -985,7 +992,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
             {
                 // not connected on device?
                 return (this.DeviceProxyObject != null) && 
-                       (this.DeviceProxyObject.ArchiveCreationState >= DeviceObjectCreationState.FindingTracks) && 
+                       (this.DeviceProxyObject.ArchiveCreationState >= ArchiveState.SearchingTracks) && 
                         (this.TrackId != -1);
             }
         }

@@ -43,8 +43,8 @@ namespace Ixdalin.VideoEngine.VSDKControls
 
         public DeviceSubType SubType
         {
-            // While not connected the stored subtype is reported, which the shown code only ever
-            // sets to Unknown.
+            // While not connected the stored subtype is reported: Unknown, or the one of the last
+            // ConnectAsync.
             get { return IsConnected ? _deviceProxy.SubType : _subtype; }
         }
 
@@ -182,6 +182,48 @@ namespace Ixdalin.VideoEngine.VSDKControls
                            ConnectionString = sConnectionString
                        };
             OnConnected(args);
+        }
+
+        /// <summary>
+        /// Starts opening a device connection and returns at once; the result arrives in
+        /// _deviceConnector_ConnectResult, which raises Connected.
+        /// </summary>
+        public void ConnectAsync(string sConnectionString, string sProgID)
+        {
+            if (sConnectionString == null)
+            {
+                throw new ArgumentNullException("sConnectionString");
+            }
+            if (sProgID == null)
+            {
+                sProgID = "";
+            }
+
+            if (IsConnected)
+            {
+                throw new Exception("Device is already connected.");
+            }
+
+            sConnectionString = VSDKCommon.ConvertConnectionString(sConnectionString);
+
+            // Disconnect and a failed attempt clear the connector, so it is recreated here.
+            if (_deviceConnector == null)
+            {
+                _deviceConnector = new DeviceConnector();
+            }
+            _subtype = VSDKCommon.GetSubType(sProgID);
+
+            // Attached once per connector.
+            _deviceConnector.ConnectResult -= _deviceConnector_ConnectResult;
+            _deviceConnector.ConnectResult += _deviceConnector_ConnectResult;
+            try
+            {
+                _deviceConnector.ConnectAsync(sConnectionString, sProgID);
+            }
+            catch (Exception ex)
+            {
+                throw new VideoSDKException(ex.Message);
+            }
         }
 
         /// <summary>

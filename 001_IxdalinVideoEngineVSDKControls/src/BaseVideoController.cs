@@ -413,6 +413,71 @@ namespace Ixdalin.VideoEngine.VSDKControls
         }
 
         /// <summary>
+        /// Starts writing the video of this controller (with its audio while audio is on) from
+        /// dtStart to dtEnd into a media file. Progress and the stop reason arrive through
+        /// MediaRecordingProgress and MediaRecordingStopped.
+        /// </summary>
+        internal void StartMediaRecording(string sFilePath, int iFileSizeLimitKB, DateTime dtStart, DateTime dtEnd)
+        {
+            // Check
+            CheckValid();
+            if (_mfWriter != null)
+            {
+                throw new InvalidOperationException("Media recording is already running.");
+            }
+
+            // Fit the range into the recordings (archive) before anything is created
+            CheckAndUpdateRecordingTime(ref dtStart, ref dtEnd);
+
+            try
+            {
+                MediaSession ms = GetMediaSessionRecording();
+                DataStream videoStream = GetVideoStreamRecording(ms);
+                DataStream audioStream = _bAudio ? GetAudioStreamRecording(ms) : null;
+
+                _mfWriter = new MediaFileWriterClass();
+                _mfWriter.RecordingStopped += _mfWriter_RecordingStopped;
+                _mfWriter.Progress += _mfWriter_Progress;
+                _mfWriter.StartRecording(sFilePath, videoStream, audioStream,
+                    VSDKCommon.GetTime64(dtStart), VSDKCommon.GetTime64(dtEnd), iFileSizeLimitKB);
+            }
+            catch (Exception ex)
+            {
+                CleanUpRecordingObjects();
+                _mfWriter = null;
+                throw new VideoSDKException(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Tests once per camera or track whether the stream's VCA configuration supports the
+        /// motion detector, stores the answer and tells listeners through MotionDetectorSupported.
+        /// </summary>
+        internal void InitializeVcaConfig(VcaConfig vcaConfig)
+        {
+            if (vcaConfig == null || IsValid() == false)
+            {
+                return;
+            }
+
+            TristateBoolean support = GetMotionDetectorSupported();
+            if (support == TristateBoolean.NotTested)
+            {
+                bool bSupported = false;
+                try
+                {
+                    bSupported = TestVcaConfig(vcaConfig.ViprocId);
+                }
+                catch (Exception)
+                {
+                }
+                support = bSupported ? TristateBoolean.True : TristateBoolean.False;
+                SetMotionDetectorSupported(support);
+            }
+            OnMotionDetectorSupported(new ToggleEventArgs(support == TristateBoolean.True));
+        }
+
+        /// <summary>
         /// Stops the media recording
         /// </summary>
         internal void StopMediaRecording()
@@ -651,6 +716,16 @@ namespace Ixdalin.VideoEngine.VSDKControls
         /// </summary>
         /// <returns></returns>
         protected abstract bool GetAudioSupported();
+
+        /// <summary>
+        /// Gets the playback controller in use, or null for live video.
+        /// </summary>
+        protected abstract PlaybackController GetCurrentPlaybackController();
+
+        /// <summary>
+        /// Gets the media session for the given playback controller, or null for live video.
+        /// </summary>
+        protected abstract MediaSession GetMediaSession(PlaybackController playbackController);
 
         /// <summary>
         /// Gets the media session used for recording.

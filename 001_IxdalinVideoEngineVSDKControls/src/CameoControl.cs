@@ -686,7 +686,7 @@ public class CameoControl : UserControl {
         // The progress bar and the stop handlers are used only for recordings made outside None
         // and Live modes. Removing the handlers in the catch below is harmless when they were
         // never added.
-        if(_controller.CurrentPlayingMode!=PlayingMode.None && _controller.CurrentPlayingMode!=PlayingMode.Live) {
+        if(_controller.CurrentPlayingMode!=PlayingMode.NotSet && _controller.CurrentPlayingMode!=PlayingMode.Live) {
             pbBottom.Value = 0;
             pbBottom.ForeColor = Color.Red;
             pbBottom.Visible = true;

@@ -7,12 +7,10 @@ using System.Windows.Markup;
 using System.IO;
 
 using Ixdalin.VideoEngine.VSDKPTZModels;
-using Ixdalin.VideoEngine.VSDKPTZModels.Helpers;
 using Ixdalin.VideoSDK.Device;
 using Ixdalin.VideoSDK.Live;
 using Ixdalin.VideoSDK;
 using Ixdalin.VideoSDK.MediaDatabase;
-using Ixdalin.VideoSDK.VSDKControls.Shared.Helpers;
 
 namespace Ixdalin.VideoEngine.VSDKControls
 {

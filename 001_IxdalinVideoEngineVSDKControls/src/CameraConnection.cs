@@ -11,7 +11,6 @@ using Ixdalin.VideoSDK.GCALib;
 using Ixdalin.VideoSDK.Device;
 using Ixdalin.VideoSDK.Live;
 using Ixdalin.VideoSDK.AxCameoLib;
-using Timeline;
 
 #endregion
 
@@ -181,7 +180,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
 					// NotSet and an encoder of 0 or less mean "keep the stream's own setting".
 					if (_streamParameters.Protocol != StreamingProtocol.NotSet)
 					{
-						stream.Protocol = _streamParameters.Protocol;
+						stream.Protocol = (StreamingProtocolEnum)_streamParameters.Protocol;
 					}
 
 					// ...and the encoder can be changed dynamically.

@@ -15,6 +15,17 @@ namespace Ixdalin.VideoEngine.VSDKControls
 
 		internal event ChannelConnectionDisconnectionEventHandler ChannelConnectionDisconnection;
 
+		/// <summary>
+		/// Listens to the connect and disconnect callbacks of one channel (1-based number).
+		/// </summary>
+		internal ChannelEventHandlerClass(int iChannel, VideoOutputChannel channel)
+		{
+			_iChannel = iChannel;
+			_channel = channel;
+			_channel.Connection += _channel_Connection;
+			_channel.Disconnection += _channel_Disconnection;
+		}
+
 		internal void _channel_Connection(MediaSession MediaSession)
 		{
 			ChannelConnectionDisconnectionEventArgs e = new ChannelConnectionDisconnectionEventArgs();

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using Ixdalin.VideoSDK.Forensic;
 
 
 namespace Ixdalin.VideoEngine.VSDKControls

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Ixdalin.VideoSDK;
 using System.Windows;
-using Common;
 using Device = Ixdalin.VideoSDK.Device;
 using AudioLib = Ixdalin.VideoSDK.AudioLib;
 using GCALib = Ixdalin.VideoSDK.GCALib;
@@ -26,7 +25,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
         // the default audio receiver
         private AudioLib.AudioReceiver _audioReceiver = new AudioLib.AudioReceiver();
 
-        private DeviceSubType _subtype = DeviceSubType.None;
+        private DeviceSubType _subtype = DeviceSubType.Unknown;
         private string _sConnectionString = "";
         private int _iRefCount = 0;
         private bool _bShareable = false;
@@ -58,6 +57,64 @@ namespace Ixdalin.VideoEngine.VSDKControls
         private bool _bRecordsSupported = false;
 
         private Device.ConnectResultEnum _lastConectionState = Device.ConnectResultEnum.UnknownError;
+
+        #region Constructor
+
+        /// <summary>
+        /// Wraps a connected device proxy: sizes the per-input tables from the device and passes
+        /// the device's events on with this instance as their source.
+        /// </summary>
+        internal SharedDeviceProxy(Device.DeviceProxy deviceProxy, DeviceSubType subtype, string sConnectionString)
+        {
+            _deviceProxy = deviceProxy;
+            _subtype = subtype;
+            _sConnectionString = sConnectionString;
+            _sUniqueID = Guid.NewGuid().ToString();
+            _bShareable = true;
+
+            int iVideoInputs = 0;
+            int iAudioInputs = 0;
+            try
+            {
+                iVideoInputs = _deviceProxy.VideoInputs.Count;
+            }
+            catch (Exception)
+            {
+                // decoders and recorders may have no video inputs
+            }
+            try
+            {
+                iAudioInputs = _deviceProxy.AudioInputs.Count;
+            }
+            catch (Exception)
+            {
+            }
+            try
+            {
+                _bRecordsSupported = (_deviceProxy.MediaDatabase != null);
+            }
+            catch (Exception)
+            {
+            }
+
+            _streams = new Streams(iVideoInputs);
+            _htMotionDetectorSupported = new Hashtable();
+            _arrAudioReferences = new int[iAudioInputs];
+            _streamsLiveAudio = new DataStream[iAudioInputs];
+            _arrPTZReferences = new int[iVideoInputs];
+            _arrLeaseTimeSet = new bool[iVideoInputs];
+            _tracksUsed = new Hashtable();
+            _tracks = new List<TrackInfo>();
+            _records = new ArrayList();
+            _lastConectionState = _deviceProxy.ConnectionState;
+
+            _deviceProxy.AlarmStateChanged += _deviceProxy_AlarmStateChanged;
+            _deviceProxy.ConfigurationChanged += _deviceProxy_ConfigurationChanged;
+            _deviceProxy.ConnectionStateChanged += _deviceProxy_ConnectionStateChanged;
+            _deviceProxy.DeviceEventReceived += _deviceProxy_DeviceEventReceived;
+        }
+
+        #endregion
 
         #region IDeviceProxy Members
 
@@ -176,6 +233,104 @@ namespace Ixdalin.VideoEngine.VSDKControls
         #endregion
 
         #region Internal Methods
+
+        /// <summary>
+        /// Closes the device connection once no control uses it any more; running archive
+        /// searches are stopped first.
+        /// </summary>
+        internal void Disconnect()
+        {
+            StopSearch(ref _ssTracks);
+            StopSearch(ref _ssEvents);
+
+            _deviceProxy.AlarmStateChanged -= _deviceProxy_AlarmStateChanged;
+            _deviceProxy.ConfigurationChanged -= _deviceProxy_ConfigurationChanged;
+            _deviceProxy.ConnectionStateChanged -= _deviceProxy_ConnectionStateChanged;
+            _deviceProxy.DeviceEventReceived -= _deviceProxy_DeviceEventReceived;
+
+            _deviceProxy.Disconnect();
+        }
+
+        /// <summary>
+        /// Starts the search for the device's tracks (first half of the progress). A device whose
+        /// tracks are already found or being searched only reports its current state, so every
+        /// control sharing it gets its progress events.
+        /// </summary>
+        internal void CreateArchive()
+        {
+            if (_archiveState != ArchiveState.None && _archiveState != ArchiveState.Error)
+            {
+                if (_archiveState == ArchiveState.Ready || _archiveState == ArchiveState.Complete)
+                {
+                    ReportProgress(100);
+                }
+                return;
+            }
+
+            _archive = null;
+            _tracks = new List<TrackInfo>();
+            if (!_bRecordsSupported)
+            {
+                _archiveState = ArchiveState.Error;
+                ReportProgress(0);
+                return;
+            }
+
+            _archiveState = ArchiveState.SearchingTracks;
+            ReportProgress(0);
+            try
+            {
+                _ssTracks = _deviceProxy.MediaDatabase.CreateSearchSession(MediaDatabase.SearchTypeEnum.steTrack);
+                _ssTracks.TrackAvailable += ssTracks_TrackAvailable;
+                _ssTracks.Progress += ssTracks_Progress;
+                _ssTracks.Start();
+            }
+            catch (Exception)
+            {
+                StopSearch(ref _ssTracks);
+                _archiveState = ArchiveState.Error;
+                ReportProgress(0);
+            }
+        }
+
+        /// <summary>
+        /// Searches the recordings of all tracks from iYearsAgo years back until now (second half
+        /// of the progress). Runs once the tracks are ready; a complete archive only reports its
+        /// state again.
+        /// </summary>
+        internal void SearchRecords(int iYearsAgo)
+        {
+            if (_archiveState == ArchiveState.Complete)
+            {
+                ReportProgress(100);
+                return;
+            }
+            if (_archiveState != ArchiveState.Ready)
+            {
+                return;
+            }
+
+            _records = new ArrayList();
+            _archiveState = ArchiveState.SearchingRecords;
+            ReportProgress(0);
+            try
+            {
+                _ssEvents = _deviceProxy.MediaDatabase.CreateSearchSession(MediaDatabase.SearchTypeEnum.steEvent);
+                _ssEvents.StartTimeFilter = VSDKCommon.GetTime64(DateTime.Now.AddYears(-iYearsAgo));
+                _ssEvents.EndTimeFilter = VSDKCommon.GetTime64(DateTime.Now);
+                _ssEvents.AddEventFilter(MediaDatabase.EventTypeEnum.eteVideoRecorded);
+                _ssEvents.ResultAvailable += ssEvents_ResultAvailable;
+                _ssEvents.Progress += ssEvents_Progress;
+                _ssEvents.Start();
+            }
+            catch (Exception)
+            {
+                // The tracks stay usable; the archive is completed without records.
+                StopSearch(ref _ssEvents);
+                UpdateArchive();
+                ReportProgress(100);
+            }
+        }
 
         /// <summary>
         /// Adds a reference for a VSDKControls
@@ -693,6 +848,43 @@ namespace Ixdalin.VideoEngine.VSDKControls
             }
         }
 
+        private void ssTracks_Progress(int Progress, MediaDatabase.SearchSession ss)
+        {
+            if (Progress < 100)
+            {
+                ReportProgress(Progress);
+                return;
+            }
+            StopSearch(ref _ssTracks);
+            // Error is reported by PrepareArchive itself.
+            PrepareArchive();
+            if (_archiveState == ArchiveState.Ready)
+            {
+                ReportProgress(100);
+            }
+        }
+
+        private void ssEvents_Progress(int Progress, MediaDatabase.SearchSession ss)
+        {
+            if (Progress < 100)
+            {
+                ReportProgress(Progress);
+                return;
+            }
+            StopSearch(ref _ssEvents);
+            UpdateArchive();
+            ReportProgress(100);
+        }
+
+        private void _deviceProxy_ConnectionStateChanged(object EventSource, Device.ConnectResultEnum State)
+        {
+            _lastConectionState = State;
+            if (ConnectionStateChanged != null)
+            {
+                ConnectionStateChanged(this, State);
+            }
+        }
+
         private void _deviceProxy_AlarmStateChanged(object EventSource, GCALib.AlarmStateEnum AlarmState)
         {
             if (AlarmStateChanged != null)
@@ -741,6 +933,30 @@ namespace Ixdalin.VideoEngine.VSDKControls
         {
             return ((deviceProxy.ConnectionState == Device.ConnectResultEnum.OK) ||
                     (deviceProxy.ConnectionState == Device.ConnectResultEnum.OkFromCache));
+        }
+
+        /// <summary>
+        /// Stops a running search and detaches from it; errors of a session that already ended
+        /// are ignored.
+        /// </summary>
+        private void StopSearch(ref MediaDatabase.SearchSession ss)
+        {
+            if (ss == null)
+            {
+                return;
+            }
+            ss.TrackAvailable -= ssTracks_TrackAvailable;
+            ss.ResultAvailable -= ssEvents_ResultAvailable;
+            ss.Progress -= ssTracks_Progress;
+            ss.Progress -= ssEvents_Progress;
+            try
+            {
+                ss.Stop();
+            }
+            catch (Exception)
+            {
+            }
+            ss = null;
         }
 
         private void PrepareArchive()

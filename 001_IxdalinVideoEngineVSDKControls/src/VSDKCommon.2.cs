@@ -16,7 +16,6 @@ using Ixdalin.VideoSDK.AxCameoLib;
 using Ixdalin.VideoSDK.MediaDatabase;
 
 using Ixdalin.VideoSDK.Timeline;
-using Timeline.Controls;
 using Ixdalin.VideoEngine.VSDKPTZModels;
 
 namespace Ixdalin.VideoEngine.VSDKControls

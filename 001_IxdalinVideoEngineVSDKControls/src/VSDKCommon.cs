@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Xml.Serialization;
 using Ixdalin.VideoSDK.GCALib;
 using Ixdalin.VideoSDK.MediaDatabase;
-using Ixdalin.VideoSDK.Streaming;
 
 namespace Ixdalin.VideoEngine.VSDKControls
 {

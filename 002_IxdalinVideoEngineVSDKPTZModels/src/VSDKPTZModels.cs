@@ -131,8 +131,8 @@ namespace Ixdalin.VideoEngine.VSDKPTZModels
             Add((int)0, "");
 
             // Enum values are treated as the contiguous range 0..Length-1; a gap or an
-            // out-of-range value would make the cast yield an unnamed value. Current values 0..15
-            // give 16 members, so the loop covers 1..15.
+            // out-of-range value would make the cast yield an unnamed value. Current values 0..16
+            // give 17 members, so the loop covers 1..16.
             for (int iCount = 1; iCount < Enum.GetValues(typeof(ModelName)).Length; iCount++)
             {
                 ModelName modelName = (ModelName) iCount;
@@ -215,5 +215,8 @@ namespace Ixdalin.VideoEngine.VSDKPTZModels
 
         [ModelNameAttr("Sony-EVI-D100", 4)]
            Sony_EVI_D100 = 15,
+
+        [ModelNameAttr("BiCOM OR-160 9600", 5)]
+           BiCOM_OR_160_9600 = 16,
     };
 }
