@@ -1,7 +1,6 @@
 using System;
 using LORMELIA.Controls;
 using System.Web.UI.HtmlControls;
-using Logging3t;
 
 namespace LORMELIA
 {

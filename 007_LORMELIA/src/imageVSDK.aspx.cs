@@ -156,7 +156,7 @@ namespace LORMELIA
 
                 // The serialized properties go into the page as a global script variable. If an
                 // exception is caught above, CameoObject is not set here.
-                this.CameoObject = "\n<script type=\"text/javascript\"> CameoObject = " + new JavaScriptSerializer().Serialize(properties) + ";  </script>";
+                this.CameoObject = "\n<script type=\"text/javascript\"> CameoObject = " + new JavaScriptSerializer().Serialize(properties) + "; " + GetExtraSettings() + " </script>";
 
             }
             catch (Exception e)
@@ -191,7 +191,10 @@ namespace LORMELIA
             if (this.pageLayout == PageLayout.Responsive)
                 stringBuilder.Append("<link rel=\"stylesheet\" media=\"(max-width: 270px)\" type=\"text/css\" href=\"" + getPathWebsite() + "/style/responsive/width_smaller_than_270px.css\" />\n");
 
-            this.cssPage.Href = stringBuilder.ToString();
+            // Three <link> tags do not fit into one HtmlLink's Href (they would be encoded into one
+            // attribute), so they are written as markup in place of cssPage.
+            this.cssPage.Parent.Controls.AddAt(this.cssPage.Parent.Controls.IndexOf(this.cssPage), new LiteralControl(stringBuilder.ToString()));
+            this.cssPage.Visible = false;
 
             // The remove-frame button appears only in the OSD layout.
             this.btnRemoveFrame.Visible = this.pageLayout == PageLayout.OSD;
@@ -205,20 +208,32 @@ namespace LORMELIA
             this.DynamicSettings = this.CameoObject;
         }
 
+        /// <summary>
+        /// The camera icon of a device type: [0] the type shown (Unknown when this page does not
+        /// support it), [1] the icon path, [2] and [3] its width and height (larger on mobiles),
+        /// [4] the engine version, [5] the key of its alt text without "alt".
+        /// </summary>
         private string[] GetCameraIconInfo(DeviceSubtype deviceSubtype, string engineVersion, bool isMobile)
         {
-            string[] strArray1 = new string[6];
-            return strArray1;
+            string sType = (IsSubtypeSupported(deviceSubtype) ? deviceSubtype : DeviceSubtype.Unknown).ToString();
+            string sSize = isMobile ? "32" : "16";
+            return new string[] { sType, "images/camera_" + sType.ToLower() + "_" + sSize + ".png", sSize, sSize, engineVersion, "Camera" + sType };
         }
 
+        /// <summary>
+        /// DiBos and DIVAR 2 cameras have their own frames (imageDibosLive, imageDivarProxy).
+        /// </summary>
         private bool IsSubtypeSupported(DeviceSubtype deviceSubtype)
         {
-            return true;
+            return deviceSubtype != DeviceSubtype.Unknown && deviceSubtype != DeviceSubtype.Dibos && deviceSubtype != DeviceSubtype.Divar2;
         }
 
+        /// <summary>
+        /// The frame's settings beside CameoObject, as script variables.
+        /// </summary>
         private string GetExtraSettings()
         {
-            return "";
+            return "ShowQualityLevel = " + (showQualityLevel ? "true" : "false") + "; PageLayout = \"" + pageLayout + "\"; CameraFrame = " + (cameraFrame ? "true" : "false") + ";";
         }
         #region Web Form Designer generated code
         /// <summary>

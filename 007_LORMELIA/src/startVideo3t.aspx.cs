@@ -3,7 +3,6 @@ using System.Text;
 using System.Web.UI.WebControls;
 using System.Collections.Specialized;
 using System.Web;
-using Crypto3t;
 using LORMELIA.Classes;
 
 namespace LORMELIA
