@@ -7,7 +7,8 @@ name="${1:-}"; shift || true
 case "$name" in
 	ptz) exe=examples/Ptz/bin/Release/net48/Ptz.exe ;;
 	gacutilsubst) exe=003_JalraVioBISGacUtilSubst/bin/Release/net48/gacutilsubst.exe ;;
-	*) echo "usage: bash run.sh ptz|gacutilsubst [args]" >&2; exit 2 ;;
+	clientdeploy) exe=stubs/WebHost/bin/Release/net48/WebHost.exe; set -- "${1:-8080}" 004_ClientDeploy /ClientDeploy ;;
+	*) echo "usage: bash run.sh ptz|gacutilsubst|clientdeploy [args]" >&2; exit 2 ;;
 esac
 ensure_tools
 [ -f "$exe" ] || build_all >&2

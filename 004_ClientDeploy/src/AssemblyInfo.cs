@@ -1,0 +1,5 @@
+using System.Reflection;
+
+// Global stores this version, with commas, as the application's cabVersion.
+[assembly: AssemblyTitle("ClientDeploy")]
+[assembly: AssemblyVersion("1.0.0.0")]

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="ClientDeploy.wsGetIpAddress" AutoEventWireup="true" %>
