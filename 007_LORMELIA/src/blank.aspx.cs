@@ -19,8 +19,12 @@ namespace LORMELIA
 		#endregion
 
 		protected System.Web.UI.HtmlControls.HtmlForm Form1;
+		/// <summary>
+		/// An empty frame in the site's template style.
+		/// </summary>
 		protected void Page_Load(object sender, EventArgs e)
 		{
+			DynamicStyle = "<link rel=\"stylesheet\" type=\"text/css\" href=\"style/template/" + Settings.templateName + "\" />";
 		}
 
 		#region Web Form Designer generated code

@@ -36,8 +36,22 @@ namespace LORMELIA
 		protected System.Web.UI.HtmlControls.HtmlInputCheckBox chkDefaultAlarmLayout;
 		protected System.Web.UI.HtmlControls.HtmlInputButton btnAlarmlayoutSave;		
 		#endregion
+		/// <summary>
+		/// Fills the alarm-layout fields from the parameters alarmLayout, alarmCameos, alarmMonitor and
+		/// defaultAlarmLayout, and the sliders (speed, volume) from speed and volume.
+		/// </summary>
 		protected void Page_Load(object sender, System.EventArgs e)
 		{
+			cssPage.Href = "style/template/" + LORMELIA.Classes.Settings.templateName;
+			txtAlarmLayoutNum.Value = Request.QueryString["alarmLayout"] ?? "";
+			txtCameoNumForAlarm.Value = Request.QueryString["alarmCameos"] ?? "";
+			txtAlarmLayoutMonitor.Value = Request.QueryString["alarmMonitor"] ?? "";
+			chkDefaultAlarmLayout.Checked = Request.QueryString["defaultAlarmLayout"] == "1";
+			int value;
+			if (int.TryParse(Request.QueryString["speed"], out value))
+				Slider1.Value = value;
+			if (int.TryParse(Request.QueryString["volume"], out value))
+				Slider2.Value = value;
 		}
 
 		#region Web Form Designer generated code

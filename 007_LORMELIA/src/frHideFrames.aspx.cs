@@ -6,6 +6,8 @@ using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
+using System.Resources;
+using LORMELIA.Classes;
 
 namespace LORMELIA
 {
@@ -35,13 +37,22 @@ namespace LORMELIA
         #endregion
 
 
+        private static readonly ResourceManager _texts = new ResourceManager("LORMELIA.Classes.Texts", typeof(frHideFrames).Assembly);
+
+        /// <summary>
+        /// The bar above the camera frames that hides and shows the archive toolbar frame.
+        /// </summary>
         protected void Page_Load(object sender, System.EventArgs e)
         {
+            DynamicStyle = "<link rel=\"stylesheet\" type=\"text/css\" href=\"style/template/" + Settings.templateName + "\" />";
         }
 
+        /// <summary>
+        /// The localized text of ressource, "" when there is none.
+        /// </summary>
         protected string getString(string ressource)
         {
-            return "";
+            return _texts.GetString(ressource) ?? "";
         }
     }
 }

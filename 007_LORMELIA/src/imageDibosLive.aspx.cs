@@ -50,12 +50,38 @@ namespace LORMELIA
         #endregion
 
         #region Functions
+        /// <summary>
+        /// The live image of a DiBos recorder's camera: GetPdata is its URL, with the operator password as an MD5
+        /// hash (pdata).
+        /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
+            ApplySettings();
+            string pdata = "";
+            using (MD5 md5 = MD5.Create())
+                foreach (byte b in md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(operatorPassword)))
+                    pdata += b.ToString("x2");
+            GetPdata = BuildDibosUrl(pdata, cameraChannel, useOperatorRights ? Request.QueryString["operatorIdx"] : null, FeatureType.Dibos);
+
+            imgCameraIcon.Src = getPathWebsite() + "/images/camera_dibos_16.png";
+            imgCameraIcon.Alt = deviceConfig.displayName;
+            lblHeader.Text = deviceConfig.displayName;
+            btnRemoveFrame.Visible = pageLayout == PageLayout.OSD;
+            btnRemoveFrame.Alt = getString("ttBtnRemoveFrame");
+            DynamicStyle = "<link rel=\"stylesheet\" type=\"text/css\" href=\"" + getPathWebsite() + "/style/template/" + getTemplateName() + "\" />";
+            DynamicSettings = "<script type=\"text/javascript\"> DibosUrl = \"" + HttpUtility.JavaScriptStringEncode(dibosUrl) + "\"; CameraChannel = \"" + HttpUtility.JavaScriptStringEncode(cameraChannel) + "\"; </script>";
         }
 
+        /// <summary>
+        /// The recorder (videoUrl), its camera channel (channel, 1 if missing), the operator password
+        /// (password) and, with an operator index (operatorIdx), operator rather than application rights.
+        /// </summary>
         private void ApplySettings()
         {
+            dibosUrl = getServerUrl(deviceConfig.videoUrl);
+            cameraChannel = Request.QueryString["channel"] ?? "1";
+            operatorPassword = Request.QueryString["password"] ?? "";
+            useOperatorRights = !string.IsNullOrEmpty(Request.QueryString["operatorIdx"]);
         }
 
         /// <summary>
@@ -70,7 +96,10 @@ namespace LORMELIA
         /// <returns></returns>
         private string BuildDibosUrl(string pdata, string channel, string operatorIdx, FeatureType featureType)
         {
-            return "";
+            string url = dibosUrl + "/live.jpg?channel=" + HttpUtility.UrlEncode(channel) + "&feature=" + (int)featureType;
+            if (operatorIdx != null)
+                return url + "&operatorpdata=" + pdata + "&operatoridx=" + HttpUtility.UrlEncode(operatorIdx);
+            return url + "&apppdata=" + pdata;
         }
         #endregion
 

@@ -23,8 +23,20 @@ namespace LORMELIA
         protected string DynamicSettings;
         protected string getLocaleDateFunction;
 
+        /// <summary>
+        /// The live image of a DIVAR camera, reloaded every second: videoUrl (the image URL), channel, userName and
+        /// password (passed on in passwordString), with the time shown in the browser's language.
+        /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
+            string videoUrl = Request.QueryString["videoUrl"] ?? "";
+            string channel = Request.QueryString["channel"] ?? "1";
+            string password = Request.QueryString["password"];
+            passwordString = password == null ? "" : "&user=" + HttpUtility.UrlEncode(Request.QueryString["userName"] ?? "") + "&password=" + HttpUtility.UrlEncode(password);
+            string language = Request.UserLanguages != null && Request.UserLanguages.Length > 0 ? Request.UserLanguages[0].Split(';')[0] : "en";
+            getLocaleDateFunction = "function getLocaleDate(date) { return date.toLocaleString(\"" + HttpUtility.JavaScriptStringEncode(language) + "\"); }";
+            DynamicSettings = "<script type=\"text/javascript\"> DivarUrl = \"" + HttpUtility.JavaScriptStringEncode(videoUrl + (videoUrl.IndexOf('?') < 0 ? "?" : "&") + "channel=" + HttpUtility.UrlEncode(channel)) + "\"; </script>";
+            DynamicStyle = "<link rel=\"stylesheet\" type=\"text/css\" href=\"style/template/" + Settings.templateName + "\" />";
         }
 
         #region Web Form Designer generated code

@@ -19,8 +19,20 @@ namespace LORMELIA
 		protected string DynamicStyle;
 		#endregion
 
+		/// <summary>
+		/// The live image of an IP camera, loaded by the browser straight from videoUrl (a JPEG or MJPEG URL) and
+		/// scaled to width x height when given.
+		/// </summary>
 		protected void Page_Load(object sender, System.EventArgs e)
 		{
+			btnRemoveFrame.Visible = pageLayout == PageLayout.OSD;
+			btnRemoveFrame.Alt = getString("ttBtnRemoveFrame");
+			lblHeader.Text = deviceConfig.displayName;
+			DynamicStyle = "<link rel=\"stylesheet\" type=\"text/css\" href=\"" + getPathWebsite() + "/style/template/" + getTemplateName() + "\" />\n";
+			if (cameraOutput.Width > 0 && cameraOutput.Height > 0)
+				DynamicStyle += "<style type=\"text/css\"> img.live { width: " + cameraOutput.Width + "px; height: " + cameraOutput.Height + "px; } </style>\n";
+			if (string.IsNullOrEmpty(deviceConfig.videoUrl))
+				logger.logMessage("no videoUrl: " + Request.RawUrl);
 		}
 
 		#region Web Form Designer generated code
