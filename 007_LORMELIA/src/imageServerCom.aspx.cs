@@ -20,15 +20,34 @@ namespace LORMELIA
         /// <summary>
         /// notificate and request hold this lock for every read or change of m_ConnectionMapping.
         /// </summary>
-        private Object m_objectLocker = new Object();
+        private static Object m_objectLocker = new Object();
         /// <summary>
         /// request adds an entry only when its connection id is not yet present, so it keeps at
-        /// most one entry per id.
+        /// most one entry per id. Static, because a new page object serves each request: the mapping
+        /// lives as long as the site.
         /// </summary>
-        private List<TrainConnection> m_ConnectionMapping = new List<TrainConnection>();
+        private static List<TrainConnection> m_ConnectionMapping = new List<TrainConnection>();
 
+        /// <summary>
+        /// Runs the call that the parameter action names (request with train and connectionId, notificate
+        /// with connectionId, checkConnectionTimeouts) and writes its answer as plain text.
+        /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
+            Response.ContentType = "text/plain";
+            switch (Request["action"])
+            {
+                case "request":
+                    Response.Write(request(Request["train"], Request["connectionId"]));
+                    break;
+                case "notificate":
+                    Response.Write(notificate(Request["connectionId"]));
+                    break;
+                case "checkConnectionTimeouts":
+                    lock (m_objectLocker)
+                        checkConnectionTimeouts();
+                    break;
+            }
         }
 
         /// <summary>

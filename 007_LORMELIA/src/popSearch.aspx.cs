@@ -80,6 +80,15 @@ namespace LORMELIA
 		#region Event handlers
 		protected void Page_Load(object sender, System.EventArgs e)
 		{
+			strWindowTitle = "Search";
+			DynamicStyle = "<link rel=\"stylesheet\" type=\"text/css\" href=\"style/template/" + Settings.templateName + "\" />";
+			if (!IsPostBack)
+			{
+				TextBox1.Text = Request.QueryString["start"] ?? "";
+				TextBox2.Text = Request.QueryString["end"] ?? "";
+				calHoliday.SelectedDate = DateTime.Today;
+				updateTimes();
+			}
 		}
 
 		/// <summary>
@@ -96,6 +105,8 @@ namespace LORMELIA
 		#region Private methods
 		private void InitializeComponent()
 		{
+			this.btnDelStartTime.Click += new System.Web.UI.ImageClickEventHandler(this.btnDelStartTime_Click);
+			this.btnDelEndTime.Click += new System.Web.UI.ImageClickEventHandler(this.btnDelEndTime_Click);
 		}
 
 		/// <summary>
@@ -103,24 +114,51 @@ namespace LORMELIA
 		/// </summary>
 		private string formatTimePart(int value)
 		{
-			return default(string);
+			return value.ToString("00", CultureInfo.InvariantCulture);
 		}
 
 		protected void calHoliday_SelectionChanged(object sender, System.EventArgs e)
 		{
+			calHoliday.VisibleDate = calHoliday.SelectedDate;
 		}
 
 		protected void btCancel_Click(object sender, System.EventArgs e)
 		{
+			onLoadScript = "window.close();";
 		}
 
+		/// <summary>
+		/// Checks the chosen day and the hour, minute and second fields; a wrong entry is shown in an alert.
+		/// </summary>
 		private bool validateInput()
 		{
-		    return true;
+			int iValue;
+			string sError = null;
+			if (calHoliday.SelectedDate == DateTime.MinValue)
+				sError = "Please choose a day.";
+			else if (!int.TryParse(txtHour.Text, out iValue) || iValue < 0 || iValue > 23)
+				sError = "The hour must be a number from 0 to 23.";
+			else if (!int.TryParse(txtMinute.Text, out iValue) || iValue < 0 || iValue > 59)
+				sError = "The minute must be a number from 0 to 59.";
+			else if (!int.TryParse(txtSecond.Text, out iValue) || iValue < 0 || iValue > 59)
+				sError = "The second must be a number from 0 to 59.";
+			if (sError == null)
+				return true;
+			onLoadScript = "alert(" + HttpUtility.JavaScriptStringEncode(sError, true) + ");";
+			return false;
 		}
 
+		/// <summary>
+		/// Hands the start and end time and the transaction data to the opener page and closes the popup.
+		/// </summary>
 		protected void btSave_Click(object sender, System.EventArgs e)
 		{
+			System.Collections.Generic.Dictionary<string, string> transaction = new System.Collections.Generic.Dictionary<string, string>();
+			foreach (HtmlInputText field in new HtmlInputText[] { Betrag, Kreditkartennr, Kontonummer, Geldautomat, BLZ, TAN, Scancode, txtATMPos })
+				transaction[field.ID] = field.Value;
+			onLoadScript = "if (window.opener && window.opener.setSearchTimes) window.opener.setSearchTimes("
+				+ HttpUtility.JavaScriptStringEncode(TextBox1.Text, true) + ", " + HttpUtility.JavaScriptStringEncode(TextBox2.Text, true) + ", "
+				+ new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(transaction) + "); window.close();";
 		}
 
 		/// <summary>
@@ -128,15 +166,33 @@ namespace LORMELIA
 		/// </summary>
 		private string buildDateTime(string date, string time)
 		{
-		    return default(string);
+			return date + " " + time;
+		}
+
+		/// <summary>
+		/// The chosen day and time as "yyyy-MM-dd HH:mm:ss", or null when the input is not valid.
+		/// </summary>
+		private string chosenDateTime()
+		{
+			if (!validateInput())
+				return null;
+			updateTimes();
+			return buildDateTime(calHoliday.SelectedDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+				txtHour.Text + ":" + txtMinute.Text + ":" + txtSecond.Text);
 		}
 
 		protected void btnAddStartTime_Click(object sender, System.EventArgs e)
 		{
+			string sDateTime = chosenDateTime();
+			if (sDateTime != null)
+				TextBox1.Text = sDateTime;
 		}
 
 		protected void btnAddEndTime_Click(object sender, System.EventArgs e)
 		{
+			string sDateTime = chosenDateTime();
+			if (sDateTime != null)
+				TextBox2.Text = sDateTime;
 		}
 
 		/// <summary>
@@ -145,6 +201,7 @@ namespace LORMELIA
 		/// </summary>
 		private void btnDelStartTime_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
+			TextBox1.Text = "";
 		}
 
 		/// <summary>
@@ -153,10 +210,18 @@ namespace LORMELIA
 		/// </summary>
 		private void btnDelEndTime_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
+			TextBox2.Text = "";
 		}
 
+		/// <summary>
+		/// Writes the time fields as two digits; empty fields (the first load) take the time of day.
+		/// </summary>
 		private void updateTimes()
 		{
+			DateTime now = DateTime.Now;
+			txtHour.Text = formatTimePart(txtHour.Text == "" ? now.Hour : int.Parse(txtHour.Text));
+			txtMinute.Text = formatTimePart(txtMinute.Text == "" ? now.Minute : int.Parse(txtMinute.Text));
+			txtSecond.Text = formatTimePart(txtSecond.Text == "" ? now.Second : int.Parse(txtSecond.Text));
 		}
 		#endregion
 	}

@@ -38,8 +38,17 @@ namespace LORMELIA
 		#endregion
 
 		#region Event handlers
+		/// <summary>
+		/// Shows the snapshot (parameter image) with the parameters camera, time, computer and source.
+		/// </summary>
 		protected void Page_Load(object sender, System.EventArgs e)
 		{
+			cssPage.Href = "style/template/" + Settings.templateName;
+			lblCameraNameValue.Text = formatValue(Request["camera"]);
+			lblTimeValue.Text = formatValue(Request["time"]);
+			lblComputer.Text += formatValue(Request["computer"]);
+			lblSourceValue.Text = formatValue(Request["source"]);
+			imgSnapshot.Src = Request["image"] ?? "images/blank.png";
 		}
 		#endregion
 
@@ -49,7 +58,7 @@ namespace LORMELIA
 		/// </summary>
 		private string formatValue(string value)
 		{
-			return default(string);
+			return string.IsNullOrEmpty(value) ? "-" : HttpUtility.HtmlEncode(value);
 		}
 		#endregion
 	}
