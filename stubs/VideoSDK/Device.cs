@@ -2,10 +2,53 @@
 // simulated device of the description file (see DeviceDescription.cs) and its connection states.
 using System;
 using Ixdalin.VideoSDK.GCALib;
+using Ixdalin.VideoSDK.Live;
 
 namespace Ixdalin.VideoSDK.GCALib
 {
+	public enum AlarmStateEnum
+	{
+		NoAlarm = 0,
+	}
+
+	public enum ConfigurationActionEnum
+	{
+		ConfigurationChanged = 0,
+	}
+
+	/// <summary>
+	/// An event the device reports; the simulated devices report none.
+	/// </summary>
+	public interface IEvent
+	{
+	}
+
 	public delegate void _IDeviceProxyEvents_ConnectionStateChangedEventHandler(object EventSource, Device.ConnectResultEnum State);
+	public delegate void _IDeviceProxyEvents_AlarmStateChangedEventHandler(object EventSource, AlarmStateEnum AlarmState);
+	public delegate void _IDeviceProxyEvents_ConfigurationChangedEventHandler(object EventSource, ConfigurationActionEnum Action);
+	public delegate void _IDeviceProxyEvents_DeviceEventReceivedEventHandler(object EventSource, IEvent Event);
+
+	public interface IDeviceProxy
+	{
+		void AcknowledgeAlarm();
+		Live.AlarmInputs AlarmInputs { get; }
+		AlarmStateEnum AlarmState { get; }
+		Live.AudioInputs AudioInputs { get; }
+		Live.AudioOutputs AudioOutputs { get; }
+		object CommandProcessor { get; }
+		Device.ConnectResultEnum ConnectionState { get; }
+		int DefaultTimeout { set; }
+		object GetInterface(string UUID);
+		Device.DeviceInfo Info { get; }
+		MediaDatabase.MediaDatabase MediaDatabase { get; }
+		Live.Relays Relays { get; }
+		Live.VideoInputs VideoInputs { get; }
+		Live.VideoOutputs VideoOutputs { get; }
+		event _IDeviceProxyEvents_AlarmStateChangedEventHandler AlarmStateChanged;
+		event _IDeviceProxyEvents_ConfigurationChangedEventHandler ConfigurationChanged;
+		event _IDeviceProxyEvents_ConnectionStateChangedEventHandler ConnectionStateChanged;
+		event _IDeviceProxyEvents_DeviceEventReceivedEventHandler DeviceEventReceived;
+	}
 }
 
 namespace Ixdalin.VideoSDK.Device
@@ -68,14 +111,25 @@ namespace Ixdalin.VideoSDK.Device
 	{
 	}
 
-	public class DeviceProxy
+	/// <summary>
+	/// A connection to a simulated device: its inputs, outputs and media database, empty while not
+	/// connected.
+	/// </summary>
+	public class DeviceProxy : IDeviceProxy
 	{
 		internal DeviceDescription m_device;
 		private ConnectResultEnum m_state = ConnectResultEnum.Terminated;
 		private DeviceInfo m_info;
 		private MediaDatabase.MediaDatabase m_mediaDatabase;
+		private VideoInputs m_videoInputs = new VideoInputs();
+		private AudioInputs m_audioInputs = new AudioInputs();
+		private AudioOutputs m_audioOutputs = new AudioOutputs();
+		private VideoOutputs m_videoOutputs = new VideoOutputs();
 
 		public event _IDeviceProxyEvents_ConnectionStateChangedEventHandler ConnectionStateChanged;
+		public event _IDeviceProxyEvents_AlarmStateChangedEventHandler AlarmStateChanged;
+		public event _IDeviceProxyEvents_ConfigurationChangedEventHandler ConfigurationChanged;
+		public event _IDeviceProxyEvents_DeviceEventReceivedEventHandler DeviceEventReceived;
 
 		internal void Connect(string sUrl, string sProgID)
 		{
@@ -92,10 +146,17 @@ namespace Ixdalin.VideoSDK.Device
 				return;
 			}
 			m_device = device;
+			// The sources are named by the URL without its user and password.
+			int iAt = sUrl.IndexOf('@');
+			if (iAt >= 0) sUrl = (sUrl.Contains("://") ? sUrl.Substring(0, sUrl.IndexOf("://") + 3) : "") + sUrl.Substring(iAt + 1);
 			DeviceTypeEnum type;
 			if (!Enum.TryParse(device.Type, out type)) type = (DeviceTypeEnum)Enum.Parse(typeof(DeviceTypeEnum), "DEVICE_TYPE_" + device.Type);
 			m_info = new DeviceInfo { ProgID = device.ProgID, Type = type };
 			m_mediaDatabase = device.Tracks.Count > 0 ? new MediaDatabase.MediaDatabaseClass(device, sUrl) : null;
+			for (int i = 0; i < device.VideoInputs.Count; i++) m_videoInputs.m_items.Add(new VideoInput(sUrl, i + 1, device.VideoInputs[i]));
+			for (int i = 0; i < device.AudioInputs.Count; i++) m_audioInputs.m_items.Add(new AudioInput(sUrl, i + 1, device.AudioInputs[i]));
+			foreach (string sName in device.AudioOutputs) m_audioOutputs.m_items.Add(new AudioOutput { Name = sName });
+			foreach (OutputDescription o in device.VideoOutputs) m_videoOutputs.m_items.Add(new VideoOutputClass(sUrl, o));
 			SetState(ConnectResultEnum.Connected);
 		}
 
@@ -123,10 +184,53 @@ namespace Ixdalin.VideoSDK.Device
 			get { return m_mediaDatabase; }
 		}
 
+		public VideoInputs VideoInputs
+		{
+			get { return m_videoInputs; }
+		}
+
+		public AudioInputs AudioInputs
+		{
+			get { return m_audioInputs; }
+		}
+
+		public AudioOutputs AudioOutputs
+		{
+			get { return m_audioOutputs; }
+		}
+
+		public VideoOutputs VideoOutputs
+		{
+			get { return m_videoOutputs; }
+		}
+
+		public AlarmInputs AlarmInputs { get; } = new AlarmInputs();
+		public Relays Relays { get; } = new Relays();
+		public AlarmStateEnum AlarmState { get; private set; }
+		public object CommandProcessor { get { return null; } }
+		public int DefaultTimeout { get; set; }
+
+		public void AcknowledgeAlarm()
+		{
+			AlarmState = AlarmStateEnum.NoAlarm;
+		}
+
+		/// <summary>
+		/// The simulated devices have no further interfaces.
+		/// </summary>
+		public object GetInterface(string UUID)
+		{
+			return null;
+		}
+
 		public void Disconnect()
 		{
 			m_device = null;
 			m_mediaDatabase = null;
+			m_videoInputs = new VideoInputs();
+			m_audioInputs = new AudioInputs();
+			m_audioOutputs = new AudioOutputs();
+			m_videoOutputs = new VideoOutputs();
 			SetState(ConnectResultEnum.Terminated);
 		}
 	}

@@ -28,6 +28,7 @@ namespace Ixdalin.VideoSDK
 		#region Loading
 
 		private static List<DeviceDescription> s_devices;
+		private static List<string> s_microphones;
 
 		/// <summary>
 		/// The description file's path: the setting, else the sample beside the assembly.
@@ -53,6 +54,21 @@ namespace Ixdalin.VideoSDK
 				{
 					if (s_devices == null) s_devices = Load(FilePath);
 					return s_devices;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The audio capture devices of this computer (the file's microphone elements).
+		/// </summary>
+		public static List<string> Microphones
+		{
+			get
+			{
+				lock (typeof(DeviceDescription))
+				{
+					if (s_devices == null) s_devices = Load(FilePath);
+					return s_microphones;
 				}
 			}
 		}
@@ -97,6 +113,8 @@ namespace Ixdalin.VideoSDK
 			doc.Load(sPath);
 			DateTime now = DateTime.UtcNow;
 			now = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0, DateTimeKind.Utc);
+			s_microphones = new List<string>();
+			foreach (XmlElement m in doc.DocumentElement.SelectNodes("microphone")) s_microphones.Add(m.GetAttribute("name"));
 			foreach (XmlElement e in doc.DocumentElement.SelectNodes("device"))
 			{
 				DeviceDescription d = new DeviceDescription();
@@ -111,7 +129,10 @@ namespace Ixdalin.VideoSDK
 					inp.Name = v.GetAttribute("name");
 					inp.Encoders = int.Parse(Attr(v, "encoders", "1"));
 					inp.Coding = Attr(v, "coding", "H264");
-					inp.Ptz = Attr(v, "ptz", "false") == "true";
+					inp.PtzModels = Attr(v, "ptz", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+					string[] size = Attr(v, "resolution", "640x480").Split('x');
+					inp.Width = int.Parse(size[0]);
+					inp.Height = int.Parse(size[1]);
 					d.VideoInputs.Add(inp);
 				}
 				foreach (XmlElement a in e.SelectNodes("audioInput")) d.AudioInputs.Add(a.GetAttribute("name"));
@@ -181,7 +202,12 @@ namespace Ixdalin.VideoSDK
 		public string Name;
 		public int Encoders;
 		public string Coding;
-		public bool Ptz;
+		/// <summary>
+		/// The PTZ models the camera's controller knows; none: no PTZ.
+		/// </summary>
+		public string[] PtzModels;
+		public int Width;
+		public int Height;
 	}
 
 	/// <summary>

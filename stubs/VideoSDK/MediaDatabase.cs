@@ -112,6 +112,21 @@ namespace Ixdalin.VideoSDK.MediaDatabase
 		{
 			return new SearchSession(this, SearchType);
 		}
+
+		/// <summary>
+		/// The replay of a track, added to the playback controller that drives it.
+		/// </summary>
+		public MediaSession GetMediaSession(int TrackID, PlaybackController PlaybackController)
+		{
+			TrackDescription track = m_device.Tracks.Find(t => t.ID == TrackID);
+			if (track == null) throw new ArgumentException("No track " + TrackID + ".", "TrackID");
+			InputDescription input = track.Input >= 1 && track.Input <= m_device.VideoInputs.Count ? m_device.VideoInputs[track.Input - 1] : null;
+			DataStream video = new DataStream(m_sUrl, track.Input, track.Name, input, track, PlaybackController);
+			DataStream audio = new DataStream(m_sUrl, track.Input, track.Name, null, track, PlaybackController);
+			MediaSession session = new MediaSession(video, audio);
+			PlaybackController.MediaSessions.m_items.Add(session);
+			return session;
+		}
 	}
 
 	public class MediaDatabaseClass : MediaDatabase

@@ -32,6 +32,11 @@ namespace Ixdalin.VideoSDK.MediaDatabase
 		private readonly Timer m_timer;
 		private readonly SynchronizationContext m_context = SynchronizationContext.Current;
 
+		/// <summary>
+		/// The sessions this controller drives.
+		/// </summary>
+		public MediaSessions MediaSessions { get; } = new MediaSessions();
+
 		public event _IPlaybackControllerEvents_PlaybackTimeEventHandler PlaybackTime;
 		public event _IPlaybackControllerEvents_PlaybackSpeedEventHandler PlaybackSpeed;
 
@@ -98,5 +103,13 @@ namespace Ixdalin.VideoSDK.MediaDatabase
 
 	public class PlaybackControllerClass : PlaybackController
 	{
+	}
+
+	public class MediaSessions : Live.SdkCollection<MediaSession>
+	{
+		public void Remove(MediaSession Session)
+		{
+			m_items.Remove(Session);
+		}
 	}
 }
