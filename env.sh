@@ -1,6 +1,8 @@
 # Shared by test.sh and run.sh: tools, build and display.
 export MONO_IOMAP=all
 export MONO_REGISTRY_PATH="${MONO_REGISTRY_PATH:-$PWD/.registry}"
+# Mono's EventLog writes to files here (005 logs start-up errors there).
+export MONO_EVENTLOG_TYPE="${MONO_EVENTLOG_TYPE:-local:$PWD/.eventlog}"
 
 ensure_tools() {
 	local missing=

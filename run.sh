@@ -7,7 +7,8 @@ name="${1:-}"; shift || true
 case "$name" in
 	ptz) exe=examples/Ptz/bin/Release/net48/Ptz.exe ;;
 	gacutilsubst) exe=003_JalraVioBISGacUtilSubst/bin/Release/net48/gacutilsubst.exe ;;
-	*) echo "usage: bash run.sh ptz|gacutilsubst [args]" >&2; exit 2 ;;
+	process) exe=005_IxdalinVideoEngineProcess/bin/Release/net48/VideoEngine.Process.exe ;;
+	*) echo "usage: bash run.sh ptz|gacutilsubst|process [args]" >&2; exit 2 ;;
 esac
 ensure_tools
 [ -f "$exe" ] || build_all >&2

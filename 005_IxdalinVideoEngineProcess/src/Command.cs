@@ -92,4 +92,25 @@ namespace Ixdalin.VideoEngine.Process
       set { _isSentByOperator = value; }
     }
   }
+
+  /// <summary>
+  /// ViePlus 'Commands' class: the root of a BeforeExecuteCommand message, holding its commands.
+  /// </summary>
+  [ComVisible(true)]
+  [XmlRoot("Commands")]
+  public class Commands
+  {
+    private Command[] _commands;
+
+    /// <summary>
+    /// Gets or sets the commands.
+    /// </summary>
+    /// <value>The commands.</value>
+    [XmlElement("Command")]
+    public Command[] commands
+    {
+      get { return _commands; }
+      set { _commands = value; }
+    }
+  }
 }

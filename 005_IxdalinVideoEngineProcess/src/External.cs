@@ -190,4 +190,32 @@ namespace Ixdalin.VideoEngine.Process
       document.InvokeScript("onActiveMessageChanged", new object[] { sAlarmID });
     }
   }
+
+  /// <summary>
+  /// The page's <c>window.external</c> object for %VideoEngine.Process.exe.
+  /// </summary>
+  [ComVisible(true)]
+  public class External
+  {
+    private Mgt _mgt;
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="External"/> class.
+    /// </summary>
+    public External()
+    {
+      _mgt = new Mgt();
+    }
+
+    /// <summary>
+    /// Provides access to the <c>Mgt</c> class.
+    /// </summary>
+    public Mgt mgt
+    {
+      get
+      {
+        return _mgt;
+      }
+    }
+  }
 }

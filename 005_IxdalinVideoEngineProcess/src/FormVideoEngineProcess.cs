@@ -12,6 +12,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using Ixdalin.VideoEngine.Process.Properties;
 using Ixdalin.VideoEngine.VieIpc;
+using Ixdalin.VideoEngine.VSDKControls;
 
 namespace Ixdalin.VideoEngine.Process
 {
