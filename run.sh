@@ -8,7 +8,8 @@ case "$name" in
 	ptz) exe=examples/Ptz/bin/Release/net48/Ptz.exe ;;
 	gacutilsubst) exe=003_JalraVioBISGacUtilSubst/bin/Release/net48/gacutilsubst.exe ;;
 	clientdeploy) exe=stubs/WebHost/bin/Release/net48/WebHost.exe; set -- "${1:-8080}" 004_ClientDeploy /ClientDeploy ;;
-	*) echo "usage: bash run.sh ptz|gacutilsubst|clientdeploy [args]" >&2; exit 2 ;;
+	lormelia) exe=stubs/WebHost/bin/Release/net48/WebHost.exe; set -- "${1:-8081}" 007_LORMELIA /LORMELIA ;;
+	*) echo "usage: bash run.sh ptz|gacutilsubst|clientdeploy|lormelia [args]" >&2; exit 2 ;;
 esac
 ensure_tools
 [ -f "$exe" ] || build_all >&2

@@ -157,6 +157,12 @@ namespace WebHost
 		}
 
 		public override string GetHttpVerbName() { return _sVerb; }
+		// The whole path is the file (SimpleWorkerRequest would take only its first folder, so files in
+		// sub-folders such as style/x.css were not found); the port is the one the client asked.
+		public override string GetFilePath() { return GetUriPath(); }
+		public override string GetPathInfo() { return ""; }
+		public override string GetFilePathTranslated() { return HostingEnvironment.MapPath(GetUriPath()); }
+		public override int GetLocalPort() { string sHost = Header("Host") ?? ""; int i = sHost.LastIndexOf(':'); return i < 0 ? 80 : int.Parse(sHost.Substring(i + 1)); }
 		public override string GetRemoteAddress() { return _sRemoteAddress; }
 		public override int GetRemotePort() { return _iRemotePort; }
 		public override string GetLocalAddress() { return "127.0.0.1"; }
