@@ -1,6 +1,7 @@
 // Stand-in for the maker's video SDK, device part (Ixdalin.VideoSDK.Device): connecting to a
 // simulated device of the description file (see DeviceDescription.cs) and its connection states.
 using System;
+using System.Threading;
 using Ixdalin.VideoSDK.GCALib;
 using Ixdalin.VideoSDK.Live;
 
@@ -92,8 +93,28 @@ namespace Ixdalin.VideoSDK.Device
 		public DeviceTypeEnum Type { get; internal set; }
 	}
 
+	public delegate void _IDeviceConnectorEvents_ConnectResultEventHandler(ConnectResultEnum ConnectResult, string URL, DeviceProxy Proxy);
+
 	public class DeviceConnector
 	{
+		public event _IDeviceConnectorEvents_ConnectResultEventHandler ConnectResult;
+
+		/// <summary>
+		/// Connects as Connect does and reports the result later, by ConnectResult (through the
+		/// calling thread's synchronization context when it has one).
+		/// </summary>
+		public void ConnectAsync(string URL, string ProgID)
+		{
+			SynchronizationContext context = SynchronizationContext.Current;
+			ThreadPool.QueueUserWorkItem(delegate
+			{
+				DeviceProxy proxy = Connect(URL, ProgID);
+				SendOrPostCallback report = delegate { if (ConnectResult != null) ConnectResult(proxy.ConnectionState, URL, proxy); };
+				if (context != null) context.Post(report, null);
+				else report(null);
+			});
+		}
+
 		/// <summary>
 		/// Connects to the device of the description file that the URL names. The proxy's state
 		/// tells the result: CrUnknownHost for an address the file lacks, InvalidCredentials for a

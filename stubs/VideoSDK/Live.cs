@@ -95,6 +95,8 @@ namespace Ixdalin.VideoSDK.Live
 		}
 	}
 
+	public delegate void _IVideoOutputEvents_DisplayConfigurationChangedEventHandler(DisplayConfiguration pDisplayConfiguration, VideoOutput pVideoOutput);
+
 	public enum AudioChannelFlags
 	{
 		NoChannels = 0,
@@ -327,12 +329,15 @@ namespace Ixdalin.VideoSDK.Live
 
 	/// <summary>
 	/// A decoder output (monitor). GetDisplayConfiguration gives a copy, which SetDisplayConfiguration
-	/// takes back when its layout is supported and its channels exist.
+	/// takes back when its layout is supported and its channels exist, raising
+	/// DisplayConfigurationChanged.
 	/// </summary>
 	public class VideoOutput
 	{
 		private readonly DisplayLayout[] m_layouts;
 		private DisplayConfiguration m_config;
+
+		public event _IVideoOutputEvents_DisplayConfigurationChangedEventHandler DisplayConfigurationChanged;
 
 		internal VideoOutput(string sUrl, OutputDescription output)
 		{
@@ -370,6 +375,7 @@ namespace Ixdalin.VideoSDK.Live
 			}
 			m_config = Configuration.Copy();
 			m_config.Layout = layout;
+			if (DisplayConfigurationChanged != null) DisplayConfigurationChanged(GetDisplayConfiguration(), this);
 		}
 	}
 
