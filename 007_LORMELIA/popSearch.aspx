@@ -1,4 +1,5 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="LORMELIA.popSearch" %>
+<%@ Register TagPrefix="uc" TagName="slider" Src="Controls/slider.ascx" %>
 <!DOCTYPE html>
 <html>
 <head>
@@ -10,6 +11,11 @@
 			var panel = document.getElementById('transactionData');
 			panel.style.display = panel.style.display == 'none' ? '' : 'none';
 		}
+		// The sliders write their value into the time fields.
+		function setTimePart(id, value) { document.getElementById(id).value = (value < 10 ? '0' : '') + value; }
+		function setHour(value) { setTimePart('txtHour', value); }
+		function setMinute(value) { setTimePart('txtMinute', value); }
+		function setSecond(value) { setTimePart('txtSecond', value); }
 	</script>
 	<%= DynamicSettings %>
 </head>
@@ -18,9 +24,9 @@
 		<h1><asp:Label id="lblHeader" runat="server" Text="Search period" /></h1>
 		<asp:Calendar id="calHoliday" runat="server" OnSelectionChanged="calHoliday_SelectionChanged" />
 		<table class="time">
-			<tr><td><asp:Label id="lblHour" runat="server" Text="Hour" /></td><td><asp:TextBox id="txtHour" runat="server" MaxLength="2" Columns="2" /></td><td><!--sliHour--></td></tr>
-			<tr><td><asp:Label id="lblMinute" runat="server" Text="Minute" /></td><td><asp:TextBox id="txtMinute" runat="server" MaxLength="2" Columns="2" /></td><td><!--sliMinute--></td></tr>
-			<tr><td><asp:Label id="lblSecond" runat="server" Text="Second" /></td><td><asp:TextBox id="txtSecond" runat="server" MaxLength="2" Columns="2" /></td><td><!--sliSecond--></td></tr>
+			<tr><td><asp:Label id="lblHour" runat="server" Text="Hour" /></td><td><asp:TextBox id="txtHour" runat="server" MaxLength="2" Columns="2" /></td><td><uc:slider id="sliHour" runat="server" Maximum="23" OnChange="setHour" /></td></tr>
+			<tr><td><asp:Label id="lblMinute" runat="server" Text="Minute" /></td><td><asp:TextBox id="txtMinute" runat="server" MaxLength="2" Columns="2" /></td><td><uc:slider id="sliMinute" runat="server" Maximum="59" OnChange="setMinute" /></td></tr>
+			<tr><td><asp:Label id="lblSecond" runat="server" Text="Second" /></td><td><asp:TextBox id="txtSecond" runat="server" MaxLength="2" Columns="2" /></td><td><uc:slider id="sliSecond" runat="server" Maximum="59" OnChange="setSecond" /></td></tr>
 		</table>
 		<asp:Label id="lblCopyTime" runat="server" Text="Copy the time to:" />
 		<table class="range">

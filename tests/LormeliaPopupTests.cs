@@ -26,7 +26,7 @@ namespace Ixdalin.Tests
 			sPage = _site.PostBack("popSearch.aspx", sPage, "txtHour", "7", "txtMinute", "5", "txtSecond", "9", "btnAddEndTime", "End time");
 			string sEnd = DateTime.Today.ToString("yyyy-MM-dd") + " 07:05:09";
 			Assert.Contains("value=\"" + sEnd + "\" readonly=\"ReadOnly\" name=\"TextBox2\"", sPage);
-			Assert.Contains("value=\"07\"", sPage);
+			Assert.Matches("value=\"07\" [^>]*name=\"txtHour\".*<input name=\"sliHour\\$rngValue\"[^>]* max=\"23\"[^>]* value=\"7\"", sPage);
 			sPage = _site.PostBack("popSearch.aspx", sPage, "btnDelStartTime.x", "1", "btnDelStartTime.y", "1");
 			Assert.Contains("<input type=\"text\" readonly=\"ReadOnly\" name=\"TextBox1\"", sPage);
 			sPage = _site.PostBack("popSearch.aspx", sPage, "Betrag", "12.50", "btSave", "OK");

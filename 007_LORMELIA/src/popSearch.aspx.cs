@@ -87,8 +87,8 @@ namespace LORMELIA
 				TextBox1.Text = Request.QueryString["start"] ?? "";
 				TextBox2.Text = Request.QueryString["end"] ?? "";
 				calHoliday.SelectedDate = DateTime.Today;
-				updateTimes();
 			}
+			updateTimes();
 		}
 
 		/// <summary>
@@ -176,7 +176,6 @@ namespace LORMELIA
 		{
 			if (!validateInput())
 				return null;
-			updateTimes();
 			return buildDateTime(calHoliday.SelectedDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
 				txtHour.Text + ":" + txtMinute.Text + ":" + txtSecond.Text);
 		}
@@ -214,14 +213,23 @@ namespace LORMELIA
 		}
 
 		/// <summary>
-		/// Writes the time fields as two digits; empty fields (the first load) take the time of day.
+		/// Writes the time fields that hold a number as two digits and moves their sliders there; empty fields
+		/// (the first load) take the time of day.
 		/// </summary>
 		private void updateTimes()
 		{
 			DateTime now = DateTime.Now;
-			txtHour.Text = formatTimePart(txtHour.Text == "" ? now.Hour : int.Parse(txtHour.Text));
-			txtMinute.Text = formatTimePart(txtMinute.Text == "" ? now.Minute : int.Parse(txtMinute.Text));
-			txtSecond.Text = formatTimePart(txtSecond.Text == "" ? now.Second : int.Parse(txtSecond.Text));
+			TextBox[] fields = { txtHour, txtMinute, txtSecond };
+			UserControl[] sliders = { sliHour, sliMinute, sliSecond };
+			int[] current = { now.Hour, now.Minute, now.Second };
+			for (int i = 0; i < fields.Length; i++)
+			{
+				int iValue = current[i];
+				if (fields[i].Text != "" && !int.TryParse(fields[i].Text, out iValue))
+					continue;
+				fields[i].Text = formatTimePart(iValue);
+				((slider)sliders[i]).Value = iValue;
+			}
 		}
 		#endregion
 	}
