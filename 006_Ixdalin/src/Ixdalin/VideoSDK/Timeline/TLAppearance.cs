@@ -1255,9 +1255,8 @@ namespace Ixdalin.VideoSDK.Timeline
         public static Ixdalin.VideoSDK.MediaDatabase.Time64 getTime64(
             System.DateTime timeUTC)
         {
-            // Creates the COM class registered under this CLSID; it throws if that class is not
-            // registered on the machine.
-            Ixdalin.VideoSDK.MediaDatabase.Time64 t64 = (Ixdalin.VideoSDK.MediaDatabase.Time64)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5D33E85-E01C-424F-9C61-52170D429FE5")));
+            // Created through Time.CreateInstance, like every Time64 of the control.
+            Ixdalin.VideoSDK.MediaDatabase.Time64 t64 = Time.CreateInstance();
             t64.UTC = timeUTC;
             return t64;
         }

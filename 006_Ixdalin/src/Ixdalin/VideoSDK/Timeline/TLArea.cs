@@ -3,9 +3,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using DataAccess;
 using Ixdalin.VideoSDK.MediaDatabase;
-using Ixdalin.VideoSDK.MediaDatabase.MediaStreaming;
 
 namespace Ixdalin.VideoSDK.Timeline
 {
@@ -117,6 +115,32 @@ namespace Ixdalin.VideoSDK.Timeline
             get
             {
                 return this.tlItems;
+            }
+        }
+
+        /// <summary>
+        /// The controller that seeks, plays and steps; its playback time moves the position and
+        /// drives the hop mode, and its speed decides the wheel and the hop direction.
+        /// </summary>
+        public PlaybackController PlaybackController
+        {
+            get
+            {
+                return this.m_playbackController;
+            }
+            set
+            {
+                if (this.m_playbackController != null)
+                {
+                    this.m_playbackController.PlaybackTime -= new Ixdalin.VideoSDK.GCALib._IPlaybackControllerEvents_PlaybackTimeEventHandler(this.PlaybackController_PlaybackTime);
+                    this.m_playbackController.PlaybackSpeed -= new Ixdalin.VideoSDK.GCALib._IPlaybackControllerEvents_PlaybackSpeedEventHandler(this.PlaybackController_PlaybackSpeed);
+                }
+                this.m_playbackController = value;
+                if (value != null)
+                {
+                    value.PlaybackTime += new Ixdalin.VideoSDK.GCALib._IPlaybackControllerEvents_PlaybackTimeEventHandler(this.PlaybackController_PlaybackTime);
+                    value.PlaybackSpeed += new Ixdalin.VideoSDK.GCALib._IPlaybackControllerEvents_PlaybackSpeedEventHandler(this.PlaybackController_PlaybackSpeed);
+                }
             }
         }
 
@@ -497,6 +521,7 @@ namespace Ixdalin.VideoSDK.Timeline
                 TLHopSearch.HopSearchFinished -= new Ixdalin.VideoSDK.Timeline.TLHopSearch.HopSearchFinishedEvent(this.TLHopSearch_HopSearchFinished);
                 TLLine.MarkDataChanged -= new Ixdalin.VideoSDK.Timeline.TLLine.MarkDataChangedEvent(this.TLLine_MarkDataChanged);
                 this.scale.MouseUp -= new MouseEventHandler(this.scale_MouseUp);
+                this.PlaybackController = null;
                 if (this.components != null)
                 {
                     this.components.Dispose();

@@ -334,13 +334,13 @@ namespace Ixdalin.VideoSDK.Timeline
 				Time64 endTime;
 				double mult_fac = 0.1;
 
-				startTime = (Time64)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5D33E85-E01C-424F-9C61-52170D429FE5")));
+				startTime = Time.CreateInstance();
 				// The search window reaches one visible length before and one after the range,
 				// three lengths in all, so small pans stay inside data already fetched.
 				startTime.UTC = m_range.begin.AddSeconds(-1 * m_range.Length.TotalSeconds);
 				ssTimeline.StartTimeFilter = startTime;
 
-				endTime = (Time64)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5D33E85-E01C-424F-9C61-52170D429FE5")));
+				endTime = Time.CreateInstance();
 				endTime.UTC = m_range.end.AddSeconds(m_range.Length.TotalSeconds);
 				ssTimeline.EndTimeFilter = endTime;
 

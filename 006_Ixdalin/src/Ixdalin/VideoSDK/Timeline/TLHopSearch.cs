@@ -312,6 +312,7 @@ namespace Ixdalin.VideoSDK.Timeline
                 {
                     this.HopBuffer = this.m_hopBufferNew;
                     this.HopBufferSorted = this.m_hopBufferSortedNew;
+                    this.m_ssTimeSliceFinished = true;
                     if (HopSearchFinished != null)
                     {
                         HopSearchFinished();
