@@ -146,6 +146,8 @@ namespace Ixdalin.VideoSDK.MediaDatabase
 		private readonly List<EventTypeEnum> m_eventFilter = new List<EventTypeEnum>();
 		private readonly List<int> m_trackFilter = new List<int>();
 		private int m_iRun;
+		private int m_iStarted;
+		private int m_iAnswered;
 
 		public event _ISearchSessionEvents_ProgressEventHandler Progress;
 		public event _ISearchSessionEvents_TimelineAvailableEventHandler TimelineAvailable;
@@ -189,6 +191,7 @@ namespace Ixdalin.VideoSDK.MediaDatabase
 		public void Start(int Timeout = 0)
 		{
 			int iRun = Interlocked.Increment(ref m_iRun);
+			m_iStarted = iRun;
 			DateTime start = StartTimeFilter == null ? DateTime.MinValue : StartTimeFilter.UTC;
 			DateTime end = EndTimeFilter == null ? DateTime.MaxValue : EndTimeFilter.UTC;
 			List<EventTypeEnum> types = new List<EventTypeEnum>(m_eventFilter);
@@ -197,16 +200,26 @@ namespace Ixdalin.VideoSDK.MediaDatabase
 			int limit = NumEventLimit;
 			SendOrPostCallback answer = delegate
 			{
-				if (iRun == m_iRun) Answer(start, end, types, tracks, granularity, limit);
+				if (iRun == m_iRun)
+				{
+					m_iAnswered = iRun;
+					Answer(start, end, types, tracks, granularity, limit);
+				}
 			};
 			SynchronizationContext context = SynchronizationContext.Current;
 			if (context != null) context.Post(answer, null);
 			else ThreadPool.QueueUserWorkItem(delegate { answer(null); });
 		}
 
+		/// <summary>
+		/// Drops the search; one that has not answered yet reports Progress 100 at once, as the
+		/// device ends a stopped search.
+		/// </summary>
 		public void Stop()
 		{
+			bool bRunning = m_iRun == m_iStarted && m_iAnswered != m_iStarted;
 			Interlocked.Increment(ref m_iRun);
+			if (bRunning && Progress != null) Progress(100, this);
 		}
 
 		private List<TrackDescription> Tracks(List<int> trackFilter)
