@@ -280,7 +280,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
             ReportProgress(0);
             try
             {
-                _ssTracks = _deviceProxy.MediaDatabase.CreateSearchSession(MediaDatabase.SearchTypeEnum.steTrack);
+                _ssTracks = _deviceProxy.MediaDatabase.CreateSearchSession(global::Ixdalin.VideoSDK.MediaDatabase.SearchTypeEnum.steTrack);
                 _ssTracks.TrackAvailable += ssTracks_TrackAvailable;
                 _ssTracks.Progress += ssTracks_Progress;
                 _ssTracks.Start();
@@ -315,10 +315,10 @@ namespace Ixdalin.VideoEngine.VSDKControls
             ReportProgress(0);
             try
             {
-                _ssEvents = _deviceProxy.MediaDatabase.CreateSearchSession(MediaDatabase.SearchTypeEnum.steEvent);
+                _ssEvents = _deviceProxy.MediaDatabase.CreateSearchSession(global::Ixdalin.VideoSDK.MediaDatabase.SearchTypeEnum.steEvent);
                 _ssEvents.StartTimeFilter = VSDKCommon.GetTime64(DateTime.Now.AddYears(-iYearsAgo));
                 _ssEvents.EndTimeFilter = VSDKCommon.GetTime64(DateTime.Now);
-                _ssEvents.AddEventFilter(MediaDatabase.EventTypeEnum.eteVideoRecorded);
+                _ssEvents.AddEventFilter(global::Ixdalin.VideoSDK.MediaDatabase.EventTypeEnum.eteVideoRecorded);
                 _ssEvents.ResultAvailable += ssEvents_ResultAvailable;
                 _ssEvents.Progress += ssEvents_Progress;
                 _ssEvents.Start();

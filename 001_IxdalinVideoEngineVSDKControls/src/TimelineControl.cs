@@ -55,6 +55,25 @@ namespace Ixdalin.VideoEngine.VSDKControls
         private System.Windows.Forms.Timer timerReplay;
         private System.Windows.Forms.Timer timerRefresh;
 
+        /// <summary>
+        /// Creates the timeline with its own playback controller, which the host hands to the
+        /// cameos that play in step with it, and the pop-up toolbar.
+        /// </summary>
+        public TimelineControl()
+        {
+            InitializeComponent();
+
+            _controller = new TimelineController();
+            _frmToolbar = new TimelineToolbar();
+            _frmToolbar.ItemClicked += new ToolStripItemClickedEventHandler(_frmToolbar_ItemClicked);
+            _frmToolbar.Deactivate += new EventHandler(_frmToolbar_Deactivate);
+
+            timeline.PlaybackControler = new PlaybackControllerClass();
+            timeline.PlaybackControler.PlaybackSpeed += PlaybackControler_PlaybackSpeed;
+            timeline.SelectedTimeRangeChanged += timeline_SelectedTimeRangeChanged;
+            timeline.SeekPerformed += timeline_SeekPerformed;
+        }
+
         #region Events
 
         public delegate void ComSelectedTimeRangeHandler();
@@ -193,6 +212,14 @@ namespace Ixdalin.VideoEngine.VSDKControls
             timeline.Refresh();
         }
 
+        public void RemoveDevice(int iKey)
+        {
+            TLLine line = _controller.RemoveDevice(iKey);
+            timeline.Lines.Remove(line);
+            timeline.Zoom = timeline.Zoom;
+            timeline.Refresh();
+        }
+
         public void ChangeDevice(int iKey, Object deviceProxyNew)
         {
             // A null proxy fails this check too, because 'is' is false for null.
@@ -277,6 +304,25 @@ namespace Ixdalin.VideoEngine.VSDKControls
             DoReplay(dtStart, dtEnd);
 
             _bTimeSet = true;
+        }
+
+        /// <summary>
+        /// Ends the control's work before the host releases it: stops the timers and playback,
+        /// removes every device row and closes the toolbar.
+        /// </summary>
+        public void Close()
+        {
+            timerReplay.Stop();
+            timerRefresh.Stop();
+            DoChangeSpeed(0);
+
+            foreach (TLLine line in _controller.RemoveAllDevices())
+            {
+                timeline.Lines.Remove(line);
+            }
+            timeline.Refresh();
+
+            _frmToolbar.Close();
         }
 
         #endregion Publics

@@ -109,6 +109,27 @@ namespace Ixdalin.VideoEngine.VSDKControls
 			row.Track = null;
 		}
 
+		/// <summary>
+		/// Disconnects and forgets the row of a device; returns its line.
+		/// </summary>
+		internal TLLine RemoveDevice(int iKey)
+		{
+			DisconnectDevice(iKey);
+			TLLine line = _devices[iKey].Line;
+			_devices.Remove(iKey);
+			return line;
+		}
+
+		internal List<TLLine> RemoveAllDevices()
+		{
+			List<TLLine> lines = new List<TLLine>();
+			foreach (int iKey in new List<int>(_devices.Keys))
+			{
+				lines.Add(RemoveDevice(iKey));
+			}
+			return lines;
+		}
+
 		private DeviceRow GetRow(int iKey)
 		{
 			DeviceRow row;

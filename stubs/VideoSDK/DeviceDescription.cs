@@ -129,6 +129,7 @@ namespace Ixdalin.VideoSDK
 					inp.Name = v.GetAttribute("name");
 					inp.Encoders = int.Parse(Attr(v, "encoders", "1"));
 					inp.Coding = Attr(v, "coding", "H264");
+					inp.Vca = uint.Parse(Attr(v, "vca", "0"));
 					inp.PtzModels = Attr(v, "ptz", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 					string[] size = Attr(v, "resolution", "640x480").Split('x');
 					inp.Width = int.Parse(size[0]);
@@ -208,6 +209,10 @@ namespace Ixdalin.VideoSDK
 		public string[] PtzModels;
 		public int Width;
 		public int Height;
+		/// <summary>
+		/// The number of the camera's video content analysis processor; 0: none.
+		/// </summary>
+		public uint Vca;
 	}
 
 	/// <summary>
