@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Ixdalin.VideoEngine.VSDKControls;
+using Ixdalin.VideoSDK.MediaDatabase;
 using Xunit;
 
 namespace Ixdalin.Tests
@@ -62,6 +63,71 @@ namespace Ixdalin.Tests
 			PumpUntil(() => bOk != null);
 			Assert.True(bOk);
 			Assert.True(cameo.IsConnected);
+		}
+			[Fact]
+		public void TimelineRowsFollowAddConnectDisconnectAndRemove()
+		{
+			CameoControl cameo = new CameoControl();
+			cameo.Connect(Recorder, ProgId);
+			TimelineControl timeline = new TimelineControl();
+
+			timeline.AddDevice(1, cameo.DeviceProxy, 1, "Entrance");
+			timeline.AddDevice(2, cameo.DeviceProxy, 2, "Parking");
+			timeline.ConnectDevice(1);
+			timeline.ConnectDevice(2);
+			Assert.Equal(2, timeline.DeviceCount);
+			Assert.Equal(2, timeline.ConnectedDevicesCount);
+
+			timeline.DisconnectDevice(2);
+			Assert.Equal(1, timeline.ConnectedDevicesCount);
+			timeline.RemoveDevice(1);
+			Assert.Equal(1, timeline.DeviceCount);
+			Assert.Equal(0, timeline.ConnectedDevicesCount);
+			Assert.Throws<ArgumentException>(() => timeline.ConnectDevice(1));
+			Assert.Throws<Exception>(() => timeline.AddDevice(3, "no proxy", 1, "x"));
+
+			timeline.Close();
+			Assert.Equal(0, timeline.DeviceCount);
+		}
+
+		[Fact]
+		public void ToolbarCommandsDriveThePlaybackController()
+		{
+			TimelineControl timeline = new TimelineControl();
+			PlaybackController pc = (PlaybackController)timeline.PlaybackController;
+			string sCommand = null, sArg = null;
+			timeline.ToolbarCommand += (command, arg) => { sCommand = command; sArg = arg; };
+
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.Play);
+			Assert.Equal(100, pc.Rate);
+			Assert.Equal("Play", sCommand);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.PlayFast);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.PlayFast);
+			Assert.Equal(10000, pc.Rate);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.BackFast);
+			Assert.Equal(-1000, pc.Rate);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.Back);
+			Assert.Equal(-100, pc.Rate);
+
+			timeline.PlaybackTime = "13.12.2026 10:00:00";
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.Stop);
+			timeline.PlaybackTime = "13.12.2026 10:00:00";
+			Assert.Equal(0, pc.Rate);
+			Assert.Equal("13.12.2026 10:00:00", timeline.PlaybackTime);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.NextFrame);
+			Assert.Equal(new DateTime(2026, 12, 13, 10, 0, 0).AddMilliseconds(40), pc.GetCurrentDisplayTime().UTC.ToLocalTime());
+			Assert.Throws<ArgumentException>(() => timeline.PlaybackTime = "10:00");
+
+			// no replay interval yet: nothing replays, the host gets MinValue
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.Replay);
+			Assert.Equal(DateTime.MinValue.ToString("dd.MM.yyyy HH:mm:ss"), sArg);
+			timeline.Replay("13.12.2026 09:00:00", "13.12.2026 09:10:00");
+			Assert.Equal(100, pc.Rate);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.Replay);
+			Assert.Equal("13.12.2026 09:00:00", sArg);
+			Assert.StartsWith("13.12.2026 09:00:0", timeline.PlaybackTime);
+			Assert.True(timeline.TimeSet);
+			timeline.Close();
 		}
 	}
 }
