@@ -117,6 +117,11 @@ namespace Ixdalin.Tests
 			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.NextFrame);
 			Assert.Equal(new DateTime(2026, 12, 13, 10, 0, 0).AddMilliseconds(40), pc.GetCurrentDisplayTime().UTC.ToLocalTime());
 			Assert.Throws<ArgumentException>(() => timeline.PlaybackTime = "10:00");
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.PreviousFrame);
+			Assert.Equal("13.12.2026 10:00:00", timeline.PlaybackTime);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.ZoomIn);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.ZoomOut);
+			Assert.Equal("ZoomOut", sCommand);
 
 			// no replay interval yet: nothing replays, the host gets MinValue
 			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.Replay);
