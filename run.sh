@@ -10,9 +10,10 @@ case "$name" in
 	process) exe=005_IxdalinVideoEngineProcess/bin/Release/net48/VideoEngine.Process.exe ;;
 	clientdeploy) exe=stubs/WebHost/bin/Release/net48/WebHost.exe; set -- "${1:-8080}" 004_ClientDeploy /ClientDeploy ;;
 	cameo) exe=examples/Cameo/bin/Release/net48/Cameo.exe ;;
+	rcpdevice) exe=stubs/RcpDevice/bin/Release/net48/RcpDevice.exe ;;
 	timeline) exe=examples/Timeline/bin/Release/net48/Timeline.exe ;;
 	lormelia) exe=stubs/WebHost/bin/Release/net48/WebHost.exe; set -- "${1:-8081}" 007_LORMELIA /LORMELIA ;;
-	*) echo "usage: bash run.sh ptz|cameo|gacutilsubst|clientdeploy|lormelia|process|timeline [args]" >&2; exit 2 ;;
+	*) echo "usage: bash run.sh ptz|cameo|rcpdevice|gacutilsubst|clientdeploy|lormelia|process|timeline [args]" >&2; exit 2 ;;
 esac
 ensure_tools
 [ -f "$exe" ] || build_all >&2

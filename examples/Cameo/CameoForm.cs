@@ -28,7 +28,7 @@ class CameoForm : Form
 		Shown += delegate
 		{
 			try { Job(this); }
-			catch (TargetInvocationException ex) { Log("failed: " + ex.InnerException); }
+			catch (TargetInvocationException ex) { Log("failed: " + ex.InnerException.Message); }
 			catch (Exception ex) { Log("failed: " + ex); }
 			int iExit;
 			if (int.TryParse(Option("exit", ""), out iExit)) After(iExit * 1000, Close);

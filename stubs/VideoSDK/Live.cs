@@ -128,12 +128,16 @@ namespace Ixdalin.VideoSDK.Live
 		/// </summary>
 		public DataStream Stream
 		{
-			get { return m_stream ?? (m_stream = CreateStream()); }
+			get { return m_stream ?? (m_stream = new DataStream(m_sUrl, m_iIndex, m_input.Name, m_input, null, null)); }
 		}
 
+		/// <summary>
+		/// The input's live stream of this connection: its encoder, key-frame mode and protocol are
+		/// the input's, whoever set them (the controls read them back through Stream).
+		/// </summary>
 		public DataStream CreateStream()
 		{
-			return new DataStream(m_sUrl, m_iIndex, m_input.Name, m_input, null, null);
+			return Stream;
 		}
 
 		/// <summary>
