@@ -104,6 +104,7 @@ static partial class CameoJobs
 		string sHost = form.Url.Substring(form.Url.IndexOf('@') + 1);
 		form.Cameo.SendCGICommand(form.Option("url", "http://" + sHost + "/rcp.xml?command=0x0a7e&type=P_UNICODE&direction=READ&num=1"));
 		form.Log("CGI command sent");
+		form.After(2000, () => form.Log("result label: " + form.Cameo.Controls["lblCGI"].Text));
 	}
 
 	/// <summary>Live with the host's texts and overlays: text=, warning=, overlay=, aspect=.</summary>

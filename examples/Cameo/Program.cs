@@ -26,7 +26,7 @@ static class Program
 		foreach (string arg in args)
 		{
 			int i = arg.IndexOf('=');
-			if (i > 0 && arg.IndexOf("://") < 0 && arg.IndexOf('@') < 0) options[arg.Substring(0, i)] = arg.Substring(i + 1);
+			if (i > 0 && System.Text.RegularExpressions.Regex.IsMatch(arg.Substring(0, i), "^[a-z0-9]+$")) options[arg.Substring(0, i)] = arg.Substring(i + 1);
 			else positional.Add(arg);
 		}
 		if (positional.Count > 0 && Jobs.ContainsKey(positional[0]))
