@@ -5,5 +5,9 @@ namespace LORMELIA.RCService
 	public enum LicenseClassification
 	{
 		Unknown = 0,
+		Playback,
+		Audio,
+		PTZ,
+		Export,
 	}
 }

@@ -25,6 +25,12 @@ namespace LORMELIA.Classes
 		/// </summary>
 		public static string templateName = ConfigurationManager.AppSettings["template"] ?? "default.css";
 
+		/// <summary>
+		/// The site's licence key and the host id it is bound to, which wsLicenseChecker has judged.
+		/// </summary>
+		public static string licenseKey = ConfigurationManager.AppSettings["licenseKey"] ?? "";
+		public static string hostId = ConfigurationManager.AppSettings["hostId"] ?? "";
+
 		private static string sitePath(string path)
 		{
 			return Path.Combine(HttpRuntime.AppDomainAppPath ?? AppDomain.CurrentDomain.BaseDirectory, path ?? "");
