@@ -82,13 +82,13 @@ namespace Ixdalin.VideoEngine.VSDKControls
 			// The boundary must not occur inside the file data, or the server would split the body
 			// there.
 			String sBoundary = "-----------------------------7cf2a327f01ae";
-			String sMimeHeader = String.Format("--{0}\r\nContent-Disposition: form-data; name=\"File\"  filename=\"{1}\"\r\n\r\n",
+			String sMimeHeader = String.Format("--{0}\r\nContent-Disposition: form-data; name=\"File\"; filename=\"{1}\"\r\n\r\n",
 												sBoundary, sFileName);
 			// Header text is encoded with code page 1252. The file bytes are written unchanged.
 			writer.Write(Encoding.GetEncoding(1252).GetBytes(sMimeHeader));
 			writer.Write(binaryBuffer);
 			writer.Write(Encoding.GetEncoding(1252).GetBytes("\r\n"));
-			writer.Write(Encoding.GetEncoding(1252).GetBytes("--" + sBoundary + "\r\n"));
+			writer.Write(Encoding.GetEncoding(1252).GetBytes("--" + sBoundary + "--\r\n"));
 
 			// Make a request to the server to upload the file
 			string sServerPath = string.Format("{0}/{1}", WebServiceUrl, sWebServicePage);
@@ -122,13 +122,13 @@ namespace Ixdalin.VideoEngine.VSDKControls
 				throw;
 			}
 
-			// The response is read as code page 1252 unless the server names an encoding that .NET
+			// The response is read as code page 1252 unless the server names a charset that .NET
 			// recognises. An unknown name is ignored.
 			Encoding enc = Encoding.GetEncoding(1252);
 			try
 			{
-				if (response.ContentEncoding.Length > 0)
-					enc = Encoding.GetEncoding(response.ContentEncoding);
+				if (response.CharacterSet.Length > 0)
+					enc = Encoding.GetEncoding(response.CharacterSet);
 			}
 			catch
 			{
