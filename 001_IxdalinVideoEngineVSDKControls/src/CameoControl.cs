@@ -756,16 +756,17 @@ public class CameoControl : UserControl {
         _iPrivacyZonesMatrixSize = iMatrixSize;
         string[] coordinates;
 
-        if(iMatrixSize==0) {
-            if(_privacyZones!=null) {
-                foreach(Panel panel in _privacyZones) {
-                    this.Controls.Remove(panel);
-                    panel.Dispose();
-                }
+        // The zones of an earlier call are removed first; a call refused for bad coordinates
+        // leaves the zones after the bad one unset.
+        if(_privacyZones!=null) {
+            foreach(Panel panel in _privacyZones) {
+                if(panel==null)  continue;
+                this.Controls.Remove(panel);
+                panel.Dispose();
             }
-            _privacyZones = null;
-            return;
         }
+        _privacyZones = null;
+        if(iMatrixSize==0)  return;
         // Create privacy zones from sCoordinates
         try {
             // Each entry is a column digit followed by a row digit, both 1-based. With size 3,
@@ -1338,6 +1339,7 @@ public class CameoControl : UserControl {
         int widthN = width + (this.Width - width * _iPrivacyZonesMatrixSize);
         int heightN = height + (this.Height - height * _iPrivacyZonesMatrixSize);
         foreach(Panel zone in _privacyZones) {
+            if(zone==null)  continue;
             int[] xy = (int[])zone.Tag;
             zone.Left = (xy[0] - 1) * width;
             zone.Top = (xy[1] - 1) * height;

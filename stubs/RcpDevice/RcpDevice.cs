@@ -15,10 +15,12 @@ namespace Ixdalin.Stubs
 	public static class RcpDevice
 	{
 		static int s_iStamping;
+		static bool s_bLog;
 		static readonly Dictionary<string, string> s_names = new Dictionary<string, string>();
 
 		static void Main(string[] args)
 		{
+			s_bLog = true;
 			Start(args.Length > 0 ? int.Parse(args[0]) : 80);
 			Console.WriteLine("rcp.xml at http://127.0.0.1:" + (args.Length > 0 ? args[0] : "80") + "/rcp.xml");
 			System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
@@ -38,7 +40,7 @@ namespace Ixdalin.Stubs
 				catch (Exception) { return; }
 				listener.BeginGetContext(next, null);
 				string sAnswer = Answer(context.Request.Url.AbsolutePath, context.Request.QueryString);
-				Console.WriteLine(context.Request.Url.PathAndQuery + " -> " + sAnswer);
+				if (s_bLog) Console.WriteLine(context.Request.Url.PathAndQuery + " -> " + sAnswer);
 				byte[] body = Encoding.UTF8.GetBytes(sAnswer);
 				context.Response.ContentType = "text/xml";
 				context.Response.OutputStream.Write(body, 0, body.Length);
