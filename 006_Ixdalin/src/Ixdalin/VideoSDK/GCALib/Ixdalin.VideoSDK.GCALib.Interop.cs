@@ -170,8 +170,8 @@ namespace Ixdalin.VideoSDK.GCALib
     public delegate void _IPlaybackControllerEvents_PlaybackTimeEventHandler([InAttribute()] [MarshalAsAttribute(UnmanagedType.Interface)] Time64 pCurrentPlaybackTime);
     
     /// <summary>
-    /// Rows are read through the indexer named TimelineInfo, with row indices expected from 0 up to
-    /// RowCount - 1.
+    /// Rows are read through the indexer named TimelineInfo, with row indices from 1 up to RowCount;
+    /// row r is bit r - 1 of a column in GetRawData2.
     /// </summary>
     [ComImportAttribute()]
     [TypeIdentifierAttribute()]

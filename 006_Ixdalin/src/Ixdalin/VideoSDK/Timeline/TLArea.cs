@@ -1083,7 +1083,12 @@ namespace Ixdalin.VideoSDK.Timeline
             // unfocused panel.
             if (this.m_playbackController != null && Control.ModifierKeys != (Keys.Shift | Keys.Control) && this.Focused)
             {
-                ((HandledMouseEventArgs)e).Handled = true;
+                // Mono hands a plain MouseEventArgs to the wheel handler.
+                HandledMouseEventArgs handledMouseEventArgs = e as HandledMouseEventArgs;
+                if (handledMouseEventArgs != null)
+                {
+                    handledMouseEventArgs.Handled = true;
+                }
                 // While playing, each wheel notch changes speed by 20. Scrolling down at a speed
                 // within ±20 flips the direction instead of going through zero. Example: 16
                 // becomes -16. While paused, the wheel steps one frame.
