@@ -1,0 +1,138 @@
+using System;
+using System.Windows.Forms;
+using Ixdalin.VideoEngine.VSDKControls;
+using Ixdalin.VideoSDK.MediaDatabase;
+using Xunit;
+
+namespace Ixdalin.Tests
+{
+	/// <summary>
+	/// 001's controls as a host page uses them, against the simulated devices of
+	/// stubs/VideoSDK/devices.xml (a recorder at 127.0.0.1 with two recorded tracks).
+	/// </summary>
+	public class VSDKControlsTests
+	{
+		const string Recorder = "service:secret@127.0.0.1";
+		const string ProgId = "GCA.VIP.DeviceProxy";
+
+		static void PumpUntil(Func<bool> done)
+		{
+			DateTime end = DateTime.Now.AddSeconds(10);
+			while (!done() && DateTime.Now < end)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(10);
+			}
+		}
+
+		[Fact]
+		public void CreateArchiveFindsTheTrackAndItsRecords()
+		{
+			CameoControl cameo = new CameoControl();
+			bool bReady = false, bComplete = false, bTrackNotFound = true, bFailed = true;
+			cameo.ArchiveReady += (timeout, failed, notFound) => { bReady = true; bTrackNotFound = notFound; };
+			cameo.ArchiveComplete += (timeout, failed) => { bComplete = true; bFailed = failed || timeout; };
+			cameo.Connect(Recorder, ProgId);
+
+			cameo.CreateArchive("Entrance", null, 1);
+			PumpUntil(() => bComplete);
+
+			Assert.True(bReady && bComplete);
+			Assert.False(bTrackNotFound);
+			Assert.False(bFailed);
+			Assert.Equal(1, cameo.TrackId);
+			Assert.Equal(2, cameo.Tracks.Count);
+			// two recordings with a gap between them
+			Assert.Equal(2, cameo.Records.Count);
+		}
+
+		[Fact]
+		public void ConnectAsyncReportsTheResultThroughConnected()
+		{
+			CameoControl cameo = new CameoControl();
+			bool? bOk = null;
+			cameo.Connected += (ok, text, url) => bOk = ok;
+
+			cameo.ConnectAsync("service:wrong@127.0.0.1", ProgId);
+			PumpUntil(() => bOk != null);
+			Assert.False(bOk);
+			Assert.False(cameo.IsConnected);
+
+			bOk = null;
+			cameo.ConnectAsync(Recorder, ProgId);
+			PumpUntil(() => bOk != null);
+			Assert.True(bOk);
+			Assert.True(cameo.IsConnected);
+		}
+			[Fact]
+		public void TimelineRowsFollowAddConnectDisconnectAndRemove()
+		{
+			CameoControl cameo = new CameoControl();
+			cameo.Connect(Recorder, ProgId);
+			TimelineControl timeline = new TimelineControl();
+
+			timeline.AddDevice(1, cameo.DeviceProxy, 1, "Entrance");
+			timeline.AddDevice(2, cameo.DeviceProxy, 2, "Parking");
+			timeline.ConnectDevice(1);
+			timeline.ConnectDevice(2);
+			Assert.Equal(2, timeline.DeviceCount);
+			Assert.Equal(2, timeline.ConnectedDevicesCount);
+
+			timeline.DisconnectDevice(2);
+			Assert.Equal(1, timeline.ConnectedDevicesCount);
+			timeline.RemoveDevice(1);
+			Assert.Equal(1, timeline.DeviceCount);
+			Assert.Equal(0, timeline.ConnectedDevicesCount);
+			Assert.Throws<ArgumentException>(() => timeline.ConnectDevice(1));
+			Assert.Throws<Exception>(() => timeline.AddDevice(3, "no proxy", 1, "x"));
+
+			timeline.Close();
+			Assert.Equal(0, timeline.DeviceCount);
+		}
+
+		[Fact]
+		public void ToolbarCommandsDriveThePlaybackController()
+		{
+			TimelineControl timeline = new TimelineControl();
+			PlaybackController pc = (PlaybackController)timeline.PlaybackController;
+			string sCommand = null, sArg = null;
+			timeline.ToolbarCommand += (command, arg) => { sCommand = command; sArg = arg; };
+
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.Play);
+			Assert.Equal(100, pc.Rate);
+			Assert.Equal("Play", sCommand);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.PlayFast);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.PlayFast);
+			Assert.Equal(10000, pc.Rate);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.BackFast);
+			Assert.Equal(-1000, pc.Rate);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.Back);
+			Assert.Equal(-100, pc.Rate);
+
+			timeline.PlaybackTime = "13.12.2026 10:00:00";
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.Stop);
+			timeline.PlaybackTime = "13.12.2026 10:00:00";
+			Assert.Equal(0, pc.Rate);
+			Assert.Equal("13.12.2026 10:00:00", timeline.PlaybackTime);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.NextFrame);
+			Assert.Equal(new DateTime(2026, 12, 13, 10, 0, 0).AddMilliseconds(40), pc.GetCurrentDisplayTime().UTC.ToLocalTime());
+			Assert.Throws<ArgumentException>(() => timeline.PlaybackTime = "10:00");
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.PreviousFrame);
+			Assert.Equal("13.12.2026 10:00:00", timeline.PlaybackTime);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.ZoomIn);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.ZoomOut);
+			Assert.Equal("ZoomOut", sCommand);
+
+			// no replay interval yet: nothing replays, the host gets MinValue
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.Replay);
+			Assert.Equal(DateTime.MinValue.ToString("dd.MM.yyyy HH:mm:ss"), sArg);
+			timeline.Replay("13.12.2026 09:00:00", "13.12.2026 09:10:00");
+			Assert.Equal(100, pc.Rate);
+			timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.Replay);
+			Assert.Equal("13.12.2026 09:00:00", sArg);
+			Assert.StartsWith("13.12.2026 09:00:0", timeline.PlaybackTime);
+			Assert.True(timeline.TimeSet);
+			timeline.Close();
+		}
+	}
+}
