@@ -19,6 +19,13 @@ namespace Ixdalin.Tests
 		const string ProgId = "GCA.VIP.DeviceProxy";
 		static HttpListener s_rcpDevice;
 		readonly Form _form = new Form();
+		readonly System.Threading.SynchronizationContext _context = System.Threading.SynchronizationContext.Current;
+
+		public CameoControlTests()
+		{
+			// the host's UI thread: what the SDK and the web clients report back through
+			System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+		}
 
 		public void Dispose()
 		{
@@ -29,6 +36,7 @@ namespace Ixdalin.Tests
 				if (cameo != null && cameo.IsConnected) cameo.Disconnect();
 			}
 			_form.Dispose();
+			System.Threading.SynchronizationContext.SetSynchronizationContext(_context);
 		}
 
 		/// <summary>A tile on the form, shown (and so loaded), as the host page has it.</summary>
