@@ -1,7 +1,11 @@
 using System;
+using System.Linq;
+using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using Ixdalin.VideoEngine.VSDKControls;
 using Ixdalin.VideoSDK.MediaDatabase;
+using Ixdalin.VideoSDK.Timeline;
 using Xunit;
 
 namespace Ixdalin.Tests
@@ -64,7 +68,14 @@ namespace Ixdalin.Tests
 			Assert.True(bOk);
 			Assert.True(cameo.IsConnected);
 		}
-			[Fact]
+
+		/// <summary>Calls a control's mouse handler, as the window's mouse input would.</summary>
+		static void Mouse(Control control, string sHandler, MouseButtons button, int x, int y)
+		{
+			typeof(Control).GetMethod(sHandler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
+		}
+
+		[Fact]
 		public void TimelineRowsFollowAddConnectDisconnectAndRemove()
 		{
 			CameoControl cameo = new CameoControl();
@@ -77,6 +88,12 @@ namespace Ixdalin.Tests
 			timeline.ConnectDevice(2);
 			Assert.Equal(2, timeline.DeviceCount);
 			Assert.Equal(2, timeline.ConnectedDevicesCount);
+
+			CameoControl second = new CameoControl();
+			second.Connect(Recorder, ProgId);
+			timeline.ChangeDevice(2, second.DeviceProxy);
+			Assert.Equal(2, timeline.ConnectedDevicesCount);
+			Assert.Throws<Exception>(() => timeline.ChangeDevice(2, null));
 
 			timeline.DisconnectDevice(2);
 			Assert.Equal(1, timeline.ConnectedDevicesCount);
@@ -132,6 +149,52 @@ namespace Ixdalin.Tests
 			Assert.Equal("13.12.2026 09:00:00", sArg);
 			Assert.StartsWith("13.12.2026 09:00:0", timeline.PlaybackTime);
 			Assert.True(timeline.TimeSet);
+			timeline.Close();
+		}
+
+		[Fact]
+		public void ClickAndDragOnTheTimelineReachTheHostAsSeekAndRange()
+		{
+			TimelineControl timeline = new TimelineControl();
+			TLArea area = timeline.Controls.OfType<TLPanel>().Single().Area;
+			string sSeek = null, sRange = null;
+			timeline.SeekPerformed += sTimestamp => sSeek = sTimestamp;
+			timeline.SelectedTimeRangeChanged += () => sRange = timeline.SelectedTimeRange;
+			// the area takes no press as a seek within 100 ms of its creation or of the last press
+			System.Threading.Thread.Sleep(150);
+
+			Mouse(area, "OnMouseDown", MouseButtons.Left, 100, 30);
+			Mouse(area, "OnMouseUp", MouseButtons.Left, 100, 30);
+			Assert.Equal(timeline.PlaybackTime, sSeek);
+			Assert.Null(sRange);
+
+			Mouse(area, "OnMouseDown", MouseButtons.Left, 300, 30);
+			Mouse(area, "OnMouseMove", MouseButtons.Left, 400, 30);
+			Mouse(area, "OnMouseUp", MouseButtons.Left, 400, 30);
+			Assert.Equal(timeline.SelectedTimeRange, sRange);
+			Assert.Equal(sSeek, sRange.Substring(sRange.Length - 19));
+			Assert.NotEqual(sRange.Substring(0, 19), sSeek);
+			Assert.True(timeline.TimeSet);
+		}
+
+		[Fact]
+		public void PopupToolbarOpensFromItsButtonAndRunsTheClickedCommand()
+		{
+			TimelineControl timeline = new TimelineControl();
+			string sCommand = null;
+			timeline.ToolbarCommand += (command, arg) => sCommand = command;
+
+			timeline.Controls.OfType<Button>().Single().PerformClick();
+			TimelineToolbar toolbar = Application.OpenForms.OfType<TimelineToolbar>().Single();
+			ToolStrip strip = toolbar.Controls.OfType<ToolStripContainer>().Single().TopToolStripPanel.Controls.OfType<ToolStrip>().Single();
+			Rectangle bounds = strip.Items["btnPlayFast"].Bounds;
+			Mouse(strip, "OnMouseMove", MouseButtons.None, bounds.X + 2, bounds.Y + 2);
+			Mouse(strip, "OnMouseDown", MouseButtons.Left, bounds.X + 2, bounds.Y + 2);
+			Mouse(strip, "OnMouseUp", MouseButtons.Left, bounds.X + 2, bounds.Y + 2);
+
+			Assert.Equal("PlayFast", sCommand);
+			Assert.Equal(1000, ((PlaybackController)timeline.PlaybackController).Rate);
+			Assert.Equal("10x", strip.Items["txtSpeed"].Text);
 			timeline.Close();
 		}
 	}
