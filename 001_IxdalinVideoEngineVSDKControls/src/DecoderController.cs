@@ -92,14 +92,16 @@ namespace Ixdalin.VideoEngine.VSDKControls
                 if (value == null || value.Trim() == string.Empty)
                     throw new ArgumentException(string.Format("Invalid output name '{0}'.", value));
 
-                // Resolving the output number validates the name against the device before
-                // anything is stored.
-                InOutIndex = RecognizeOutputNo(value);
-                InOutName = value;
-
                 // derived number of first monitor
                 int start = value.IndexOf('[');
                 int end = value.IndexOf(']');
+
+                // Resolving the output number validates the name, without its "[n]", against the
+                // device before anything is stored.
+                InOutIndex = RecognizeOutputNo(value.Contains("[") && start < end
+                    ? value.Substring(0, start).Trim() : value);
+                InOutName = value;
+
                 if (value.Contains("[") && start < end)
                 {
                     string firstmonitor = value.Substring(start + 1, end - start - 1); 
@@ -1195,8 +1197,9 @@ namespace Ixdalin.VideoEngine.VSDKControls
                     }
                     else
                     {
-                        // Restores the channel that cameo 1 showed before single view was entered.
-                        if (_iChannelOn1stCameo != currentchannel)
+                        // Restores the channel that cameo 1 showed before single view was entered,
+                        // if another one was moved onto it (0: none).
+                        if (_iChannelOn1stCameo != 0 && _iChannelOn1stCameo != currentchannel)
                             displayConfig.set_CameoMapping((short)1, (short)_iChannelOn1stCameo);
 
                         _iLastSingleCameo = 0;

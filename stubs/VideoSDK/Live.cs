@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Threading;
 using System.Xml;
 using Ixdalin.VideoSDK.GCALib;
 using Ixdalin.VideoSDK.Live;
@@ -398,7 +399,8 @@ namespace Ixdalin.VideoSDK.Live
 
 	/// <summary>
 	/// A decoder channel: ConnectTo shows a stream on it, Disconnect ends that; each raises its event
-	/// with the channel's media session.
+	/// with the channel's media session, as a device does: later, through the calling thread's
+	/// synchronization context when it has one (else at once).
 	/// </summary>
 	public class VideoOutputChannel
 	{
@@ -420,8 +422,8 @@ namespace Ixdalin.VideoSDK.Live
 			DataStream stream = Stream as DataStream;
 			if (stream == null) throw new ArgumentException("No stream of this SDK.", "Stream");
 			if (m_session != null) Disconnect();
-			m_session = new MediaSession(stream, null);
-			if (Connection != null) Connection(m_session);
+			MediaSession session = m_session = new MediaSession(stream, null);
+			Raise(delegate { if (Connection != null) Connection(session); });
 		}
 
 		public void Disconnect()
@@ -429,7 +431,14 @@ namespace Ixdalin.VideoSDK.Live
 			MediaSession session = m_session;
 			if (session == null) return;
 			m_session = null;
-			if (Disconnection != null) Disconnection(session, 0);
+			Raise(delegate { if (Disconnection != null) Disconnection(session, 0); });
+		}
+
+		private static void Raise(SendOrPostCallback callback)
+		{
+			SynchronizationContext context = SynchronizationContext.Current;
+			if (context != null) context.Post(callback, null);
+			else callback(null);
 		}
 	}
 }
