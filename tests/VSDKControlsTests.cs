@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Ixdalin.VideoEngine.VSDKControls;
 using Ixdalin.VideoSDK.MediaDatabase;
@@ -19,13 +21,55 @@ namespace Ixdalin.Tests
 		const string Recorder = "service:secret@127.0.0.1";
 		const string ProgId = "GCA.VIP.DeviceProxy";
 
+		/// <summary>
+		/// While in use, keeps what the SDK stand-in posts back and runs it on the test's thread in
+		/// PumpUntil. A Windows Forms context would hand it to the thread that first made one, which
+		/// need not be the thread xunit runs the test on.
+		/// </summary>
+		class PumpContext : SynchronizationContext, IDisposable
+		{
+			readonly SynchronizationContext _old = Current;
+			readonly Queue<KeyValuePair<SendOrPostCallback, object>> _posted = new Queue<KeyValuePair<SendOrPostCallback, object>>();
+
+			internal PumpContext()
+			{
+				SetSynchronizationContext(this);
+			}
+
+			public override void Post(SendOrPostCallback d, object state)
+			{
+				lock (_posted) _posted.Enqueue(new KeyValuePair<SendOrPostCallback, object>(d, state));
+			}
+
+			internal void RunPosted()
+			{
+				KeyValuePair<SendOrPostCallback, object> item;
+				while (true)
+				{
+					lock (_posted)
+					{
+						if (_posted.Count == 0) return;
+						item = _posted.Dequeue();
+					}
+					item.Key(item.Value);
+				}
+			}
+
+			public void Dispose()
+			{
+				SetSynchronizationContext(_old);
+			}
+		}
+
 		static void PumpUntil(Func<bool> done)
 		{
 			DateTime end = DateTime.Now.AddSeconds(10);
 			while (!done() && DateTime.Now < end)
 			{
+				PumpContext pump = SynchronizationContext.Current as PumpContext;
+				if (pump != null) pump.RunPosted();
 				Application.DoEvents();
-				System.Threading.Thread.Sleep(10);
+				Thread.Sleep(10);
 			}
 		}
 
@@ -38,8 +82,11 @@ namespace Ixdalin.Tests
 			cameo.ArchiveComplete += (timeout, failed) => { bComplete = true; bFailed = failed || timeout; };
 			cameo.Connect(Recorder, ProgId);
 
-			cameo.CreateArchive("Entrance", null, 1);
-			PumpUntil(() => bComplete);
+			using (new PumpContext())
+			{
+				cameo.CreateArchive("Entrance", null, 1);
+				PumpUntil(() => bComplete);
+			}
 
 			Assert.True(bReady && bComplete);
 			Assert.False(bTrackNotFound);
@@ -57,16 +104,19 @@ namespace Ixdalin.Tests
 			bool? bOk = null;
 			cameo.Connected += (ok, text, url) => bOk = ok;
 
-			cameo.ConnectAsync("service:wrong@127.0.0.1", ProgId);
-			PumpUntil(() => bOk != null);
-			Assert.False(bOk);
-			Assert.False(cameo.IsConnected);
+			using (new PumpContext())
+			{
+				cameo.ConnectAsync("service:wrong@127.0.0.1", ProgId);
+				PumpUntil(() => bOk != null);
+				Assert.False(bOk);
+				Assert.False(cameo.IsConnected);
 
-			bOk = null;
-			cameo.ConnectAsync(Recorder, ProgId);
-			PumpUntil(() => bOk != null);
-			Assert.True(bOk);
-			Assert.True(cameo.IsConnected);
+				bOk = null;
+				cameo.ConnectAsync(Recorder, ProgId);
+				PumpUntil(() => bOk != null);
+				Assert.True(bOk);
+				Assert.True(cameo.IsConnected);
+			}
 		}
 
 		/// <summary>Calls a control's mouse handler, as the window's mouse input would.</summary>
@@ -161,7 +211,7 @@ namespace Ixdalin.Tests
 			timeline.SeekPerformed += sTimestamp => sSeek = sTimestamp;
 			timeline.SelectedTimeRangeChanged += () => sRange = timeline.SelectedTimeRange;
 			// the area takes no press as a seek within 100 ms of its creation or of the last press
-			System.Threading.Thread.Sleep(150);
+			Thread.Sleep(150);
 
 			Mouse(area, "OnMouseDown", MouseButtons.Left, 100, 30);
 			Mouse(area, "OnMouseUp", MouseButtons.Left, 100, 30);
