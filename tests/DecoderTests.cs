@@ -17,7 +17,7 @@ namespace Ixdalin.Tests
 	/// stubs/VideoSDK/devices.xml (outputs "Monitor 1" with 4 channels, 1x1 and 2x2, "Monitor 2",
 	/// "Monitor 3" with a 1+7 layout) and its cameras at 127.0.0.1 and 127.0.0.2.
 	/// </summary>
-	public class DecoderTests
+	public class DecoderTests : IDisposable
 	{
 		const string Decoder = "127.0.0.1:8081";
 		const string ProgId = "GCA.VIP.DeviceProxy";
@@ -51,6 +51,12 @@ namespace Ixdalin.Tests
 		void Pump()
 		{
 			m_page.Pump();
+		}
+
+		public void Dispose()
+		{
+			// the test thread may run other tests next
+			if (SynchronizationContext.Current == m_page) SynchronizationContext.SetSynchronizationContext(null);
 		}
 
 		DecoderViewModel Open(string sOutput)
