@@ -319,14 +319,15 @@ namespace Ixdalin.Tests
 		}
 
 		[Fact]
-		public void SettingsAndPermissionsSteerStreamsAndPtz()
+		public void SettingsPermissionsAndPasswordsSteerStreamsAndPtz()
 		{
 			DecoderViewModel vm = Open("Monitor 1");
 			DecoderController c = vm.Controller;
 			c.SwitchLayout(2, 1);
-			// DecoderControlHost.SetSetting / SetPermission
+			// DecoderControlHost.SetSetting / SetPermission / SetPassword
 			MultiManager.Settings.SetSetting(Setting.switchStreamOnSwitchingSingleQuadView, "true");
 			MultiManager.Permissions.SetPermission(Permission.permissionForUsingPTZ, false);
+			MultiManager.Accounts.SetPassword(Account.BVIP_live, "livepw");
 			try
 			{
 				vm.ConnectCamera("service:secret@127.0.0.1", "Entrance", StreamParameters.FromCSV("TCP,1,0"), 1);
@@ -337,15 +338,22 @@ namespace Ixdalin.Tests
 				c.TogglePTZ(1, ptz);
 				Assert.Equal(0, c.ActivePTZChannel);
 
-				// single view switches the shown camera to its first stream
-				vm.DecoderCameos[0].CameoDoubleClickCommand.Execute(null);
+				// another client shows stream 2 of a camera on channel 3; single view takes its
+				// first stream, connecting with the live account's password
+				Ixdalin.VideoSDK.Device.DeviceProxy other = new Ixdalin.VideoSDK.Device.DeviceConnector().Connect("live:livepw@127.0.0.3", ProgId);
+				other.VideoInputs[1].Stream.Encoder = 2;
+				c.DeviceProxyObject.VideoOutputs[1].Channels[3].ConnectTo(other.VideoInputs[1].Stream, AudioChannelFlags.NoChannels);
 				Pump();
-				Assert.Equal(1, Shown(c, 1).Encoder);
+				Assert.Equal("1@127.0.0.3", c.ConnectedCameraKeys[2]);
+				vm.DecoderCameos[2].CameoDoubleClickCommand.Execute(null);
+				Pump();
+				Assert.Equal(1, Shown(c, 3).Encoder);
 			}
 			finally
 			{
 				MultiManager.Settings.SetSetting(Setting.switchStreamOnSwitchingSingleQuadView, "");
 				MultiManager.Permissions.SetPermission(Permission.permissionForUsingPTZ, true);
+				MultiManager.Accounts.SetPassword(Account.BVIP_live, "");
 				vm.Disconnect();
 			}
 		}
