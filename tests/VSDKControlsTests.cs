@@ -203,6 +203,20 @@ namespace Ixdalin.Tests
 		}
 
 		[Fact]
+		public void ReplayPausesOnceThePlaybackLeavesItsInterval()
+		{
+			TimelineControl timeline = new TimelineControl();
+			PlaybackController pc = (PlaybackController)timeline.PlaybackController;
+
+			timeline.Replay("13.12.2026 09:00:00", "13.12.2026 09:00:01");
+			Assert.Equal(100, pc.Rate);
+			PumpUntil(() => pc.Rate == 0);
+			Assert.Equal(0, pc.Rate);
+			Assert.StartsWith("13.12.2026 09:00:0", timeline.PlaybackTime);
+			timeline.Close();
+		}
+
+		[Fact]
 		public void ClickAndDragOnTheTimelineReachTheHostAsSeekAndRange()
 		{
 			TimelineControl timeline = new TimelineControl();

@@ -53,7 +53,7 @@ static partial class CameoJobs
 		timeline.ExecuteToolbarCommand((int)TimelineToolbarItem.Replay);
 	}
 
-	/// <summary>Opens the pop-up toolbar with its button and clicks the toolbar's buttons (option click=NAME,...) through the strip's own mouse handlers.</summary>
+	/// <summary>Opens the pop-up toolbar with its button, clicks the toolbar's buttons (option click=NAME,...) through the strip's own mouse handlers, then deactivates it.</summary>
 	static void TimelinePopup(CameoForm form)
 	{
 		TimelineControl timeline = AddTimeline(form);
@@ -74,6 +74,10 @@ static partial class CameoJobs
 				Mouse(strip, "OnMouseDown", MouseButtons.Left, x, y);
 				Mouse(strip, "OnMouseUp", MouseButtons.Left, x, y);
 			}
+			// Clicking elsewhere deactivates the toolbar (no window manager does it under Xvfb).
+			typeof(Form).GetMethod("OnDeactivate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(open, new object[] { EventArgs.Empty });
+			form.Log("toolbar visible " + open.Visible);
+			break;
 		}
 	}
 
