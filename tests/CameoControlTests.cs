@@ -19,13 +19,9 @@ namespace Ixdalin.Tests
 		const string ProgId = "GCA.VIP.DeviceProxy";
 		static HttpListener s_rcpDevice;
 		readonly Form _form = new Form();
-		readonly System.Threading.SynchronizationContext _context = System.Threading.SynchronizationContext.Current;
-
-		public CameoControlTests()
-		{
-			// the host's UI thread: what the SDK and the web clients report back through
-			System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-		}
+		// what the SDK and the web clients post back runs on the test's thread, as on the host's UI thread
+		static VSDKControlsTests.PumpContext s_pump;
+		readonly VSDKControlsTests.PumpContext _pump = s_pump = new VSDKControlsTests.PumpContext();
 
 		public void Dispose()
 		{
@@ -36,7 +32,7 @@ namespace Ixdalin.Tests
 				if (cameo != null && cameo.IsConnected) cameo.Disconnect();
 			}
 			_form.Dispose();
-			System.Threading.SynchronizationContext.SetSynchronizationContext(_context);
+			_pump.Dispose();
 		}
 
 		/// <summary>A tile on the form, shown (and so loaded), as the host page has it.</summary>
@@ -47,6 +43,7 @@ namespace Ixdalin.Tests
 			_form.Controls.Add(cameo);
 			_form.Show();
 			Application.DoEvents();
+			System.Threading.SynchronizationContext.SetSynchronizationContext(_pump);
 			if (bConnect) cameo.Connect(Recorder, ProgId);
 			return cameo;
 		}
@@ -56,6 +53,9 @@ namespace Ixdalin.Tests
 			DateTime end = DateTime.Now.AddSeconds(10);
 			while (!done() && DateTime.Now < end)
 			{
+				// showing a form installs a Windows Forms context, which posts to the thread that made the first one
+				System.Threading.SynchronizationContext.SetSynchronizationContext(s_pump);
+				s_pump.RunPosted();
 				Application.DoEvents();
 				System.Threading.Thread.Sleep(10);
 			}

@@ -26,7 +26,7 @@ namespace Ixdalin.Tests
 		/// PumpUntil. A Windows Forms context would hand it to the thread that first made one, which
 		/// need not be the thread xunit runs the test on.
 		/// </summary>
-		class PumpContext : SynchronizationContext, IDisposable
+		internal class PumpContext : SynchronizationContext, IDisposable
 		{
 			readonly SynchronizationContext _old = Current;
 			readonly Queue<KeyValuePair<SendOrPostCallback, object>> _posted = new Queue<KeyValuePair<SendOrPostCallback, object>>();
