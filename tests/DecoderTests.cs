@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Threading;
 using Ixdalin.VideoEngine.VSDKControls;
@@ -283,39 +284,61 @@ namespace Ixdalin.Tests
 		}
 
 		[Fact]
-		public void PtzOnATileTakesTheLeaseWithTheFirstCommand()
+		public void PtzOnATileTakesTheLeaseWithTheFirstCommandAndShowsItsUser()
 		{
+			// the camera's rcp.xml (stubs/RcpDevice), unless it already answers for another test
+			HttpListener rcp = null;
+			try { rcp = Ixdalin.Stubs.RcpDevice.Start(80); }
+			catch (Exception) { }
+			BVIPCommunicator camera = new BVIPCommunicator();
+			camera.SetCameraNameStampingOn("127.0.0.1", false);
+			camera.SetCameraName2("127.0.0.1", 1, "Door");
+			// DecoderControlHost.SetSetting("leaseTimeOSDMessage", "true")
+			MultiManager.Settings.SetSetting(Setting.leaseTimeOSDMessage, "true");
 			DecoderViewModel vm = Open("Monitor 1");
 			DecoderController c = vm.Controller;
-			ActivePTZChangeEventArgs changed = null;
-			c.ActivePTZChanged += (s, e) => changed = e;
-			vm.ConnectCamera("service:secret@127.0.0.1", "Entrance", new StreamParameters(), 1);
-			Pump();
-			c.LeaseTime = 30;
-			c.User = "op1";
+			try
+			{
+				ActivePTZChangeEventArgs changed = null;
+				c.ActivePTZChanged += (s, e) => changed = e;
+				vm.ConnectCamera("service:secret@127.0.0.1", "Entrance", new StreamParameters(), 1);
+				Pump();
+				c.LeaseTime = 30;
+				c.User = "op1";
 
-			// DecoderControlHost.EnablePTZ(1, (int)ModelName.Ixdalin_AutoDome, 1, 3)
-			PTZValues ptz = new PTZValues();
-			ptz.InitDefault();
-			ptz.ModelNameId = ModelName.Ixdalin_AutoDome;
-			ptz.ComPortNr = 1;
-			ptz.Address = 3;
-			c.TogglePTZ(c.GetChannelMappedToCameo(1), ptz);
-			Assert.Equal(1, changed.ActivePTZChannel);
-			Assert.True(changed.HasPTZPriority);
-			Assert.Equal("127.0.0.1", changed.IP);
-			Assert.Equal("#FF8BB6B1", vm.DecoderCameos[0].DecoderCameoColorTop);
+				// DecoderControlHost.EnablePTZ(1, (int)ModelName.Ixdalin_AutoDome, 1, 3)
+				PTZValues ptz = new PTZValues();
+				ptz.InitDefault();
+				ptz.ModelNameId = ModelName.Ixdalin_AutoDome;
+				ptz.ComPortNr = 1;
+				ptz.Address = 3;
+				c.TogglePTZ(c.GetChannelMappedToCameo(1), ptz);
+				Assert.Equal(1, changed.ActivePTZChannel);
+				Assert.True(changed.HasPTZPriority);
+				Assert.Equal("127.0.0.1", changed.IP);
+				Assert.Equal("#FF8BB6B1", vm.DecoderCameos[0].DecoderCameoColorTop);
 
-			c.SendPTZ(PTZCommand.Right, 50, 0);
-			object proxy = Field(((ChannelValues[])Field(c, "_channelValues"))[0].Connection, "_deviceProxy");
-			List<string> calls = ((CameraController)((Ixdalin.VideoSDK.Device.DeviceProxy)proxy).VideoInputs[1].CameraController).Calls;
-			Assert.Contains(calls, s => s.Contains("leaseTimeSeconds'>30<"));
-			Assert.StartsWith("PTZ 50 0 0", calls[calls.Count - 1]);
-			Assert.Throws<ArgumentOutOfRangeException>(() => c.SendPTZ(PTZCommand.Right, 101, 0));
+				c.SendPTZ(PTZCommand.Right, 50, 0);
+				object proxy = Field(((ChannelValues[])Field(c, "_channelValues"))[0].Connection, "_deviceProxy");
+				List<string> calls = ((CameraController)((Ixdalin.VideoSDK.Device.DeviceProxy)proxy).VideoInputs[1].CameraController).Calls;
+				Assert.Contains(calls, s => s.Contains("leaseTimeSeconds'>30<"));
+				Assert.StartsWith("PTZ 50 0 0", calls[calls.Count - 1]);
+				Assert.Equal("controlling [op1]", camera.GetCameraName2("127.0.0.1", 1));
+				Assert.True(camera.IsCameraNameStampingOn("127.0.0.1"));
+				Assert.Throws<ArgumentOutOfRangeException>(() => c.SendPTZ(PTZCommand.Right, 101, 0));
 
-			c.ActivePTZChannel = 0;
-			Assert.Equal("#FFA2BAD2", vm.DecoderCameos[0].DecoderCameoColorTop);
-			vm.Disconnect();
+				// releasing the lease gives the camera its text back
+				c.ActivePTZChannel = 0;
+				Assert.Equal("#FFA2BAD2", vm.DecoderCameos[0].DecoderCameoColorTop);
+				Assert.Equal("Door", camera.GetCameraName2("127.0.0.1", 1));
+				Assert.False(camera.IsCameraNameStampingOn("127.0.0.1"));
+			}
+			finally
+			{
+				MultiManager.Settings.SetSetting(Setting.leaseTimeOSDMessage, "");
+				vm.Disconnect();
+				if (rcp != null) rcp.Close();
+			}
 		}
 
 		[Fact]
