@@ -16,7 +16,7 @@ namespace Ixdalin.Tests
 	/// 001's decoder as DecoderControlHost and DecoderView use it (WPF does not run here): the view
 	/// model's commands and the host's calls, against the simulated decoder of
 	/// stubs/VideoSDK/devices.xml (outputs "Monitor 1" with 4 channels, 1x1 and 2x2, "Monitor 2",
-	/// "Monitor 3" with a 1+7 layout) and its cameras at 127.0.0.1 and 127.0.0.2.
+	/// "Monitor 3" with a 1+7 layout) and its cameras at 127.0.0.1 to 127.0.0.3.
 	/// </summary>
 	public class DecoderTests : IDisposable
 	{
