@@ -10,7 +10,7 @@ static partial class CameoJobs
 	/// </summary>
 	static void Archive(CameoForm form)
 	{
-		BuildArchive(form, delegate { Play(form); });
+		BuildArchive(form, delegate { Play(form, form.Option("play", "record")); });
 	}
 
 	/// <summary>The archive, then an export of the last from=SECONDS..to=SECONDS to file=, limit=KB.</summary>
@@ -19,7 +19,7 @@ static partial class CameoJobs
 		form.Cameo.MediaRecordingStopped += (bOk, iReason, sReason) => form.Log("MediaRecordingStopped " + bOk + " " + iReason + " " + sReason);
 		BuildArchive(form, delegate
 		{
-			Play(form);
+			Play(form, form.Option("play", "record"));
 			DateTime now = DateTime.Now;
 			string sFile = form.Option("file", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cameo-export.mp4"));
 			form.Cameo.StartMediaRecording(sFile, int.Parse(form.Option("limit", "0")),
@@ -62,9 +62,8 @@ static partial class CameoJobs
 		form.Cameo.CreateArchive(form.Camera, null, int.Parse(form.Option("years", "1")));
 	}
 
-	static void Play(CameoForm form)
+	static void Play(CameoForm form, string sPlay)
 	{
-		string sPlay = form.Option("play", "record");
 		string sAt = form.Option("at", DateTime.Now.AddMinutes(-30).ToString("dd.MM.yyyy HH:mm:ss"));
 		switch (sPlay)
 		{
