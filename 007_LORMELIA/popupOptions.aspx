@@ -3,7 +3,7 @@
 <html id="cssPage" runat="server">
 <head>
 	<title><%= WindowTitle %></title>
-	<link rel="stylesheet" type="text/css" href="style/template/default.css" />
+	<link rel="stylesheet" type="text/css" href="style/template/<%= LORMELIA.Classes.Settings.templateName %>" />
 	<script type="text/javascript">window.onload = function () { <%= onLoadScript %> };</script>
 	<%= DynamicSettings %>
 </head>

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Ixdalin.Tests
@@ -25,6 +26,14 @@ namespace Ixdalin.Tests
 			Assert.Contains("<frame name=\"frame4\" src=\"blank.aspx\"", sPage);
 			Assert.Contains("<frame name=\"bottomFrame\" src=\"bottomFrame.aspx?alarmLayout=4\"", sPage);
 			Assert.Contains("FrameCount = 3; Archive = true;", sPage);
+		}
+
+		[Fact]
+		public void FrameWithOnlyTheSharedServerCarriesThePlayerSettings()
+		{
+			string sPage = _site.Get("startVideo3t.aspx?layout=4&archive=1&videoUrl=http://cam.test&vsdkPort=8080&frame2.layout=OSD");
+			Assert.Contains("\"DeviceURL\":\"http://cam.test:8080\",\"VideoURL\":\"http://cam.test\",", _site.Get(Regex.Match(sPage, "name=\"frame1\" src=\"([^\"]+)\"").Groups[1].Value.Replace("&amp;", "&")));
+			Assert.Contains("id=\"btnRemoveFrame\"", _site.Get(Regex.Match(sPage, "name=\"frame2\" src=\"([^\"]+)\"").Groups[1].Value.Replace("&amp;", "&")));
 		}
 
 		[Fact]

@@ -140,14 +140,14 @@ namespace Ixdalin.Tests
 		}
 
 		[Fact]
-		public void MissingTitleTextIsLoggedAndThePageStillServed()
+		public void UnreadableStreamTypeIsLoggedAndThePageStillServed()
 		{
-			string sPage = _site.Get(Camera.Replace("titleText=North&", "") + "cam4&cameraFrame=1");
-			Assert.Contains("alert(\"Object reference not set to an instance of an object\")", sPage);
+			string sPage = _site.Get(Camera + "cam4&introStreamType=abc&cameraFrame=1");
+			Assert.Contains("alert(\"Input string was not in a correct format.\")", sPage);
 			Assert.DoesNotContain("CameoObject", sPage);
 			Assert.Contains("id=\"btnRecording\"", sPage);
-			Assert.DoesNotContain("alert(", _site.Get(Camera.Replace("titleText=North&", "") + "cam4"));
-			Assert.Contains("ERROR imageVSDK: System.NullReferenceException", File.ReadAllText(Path.Combine(_site.Folder, "App_Data", "LORMELIA.log")));
+			Assert.DoesNotContain("alert(", _site.Get(Camera + "cam4&introStreamType=abc"));
+			Assert.Contains("ERROR imageVSDK: System.FormatException", File.ReadAllText(Path.Combine(_site.Folder, "App_Data", "LORMELIA.log")));
 		}
 	}
 }

@@ -66,7 +66,6 @@ namespace LORMELIA
                 imgCameraIcon.Src = this.getPathWebsite() + "/" + IconInfo[1];
                 imgCameraIcon.Alt = this.getString("alt" + IconInfo[5]);
 
-                // If titleText is null, this throws and the rest of ReadParameters is skipped.
                 if (deviceConfig.titleText.Length > 0)
                     this.lblHeader.Text = deviceConfig.displayName + ": " + deviceConfig.titleText;
                 else

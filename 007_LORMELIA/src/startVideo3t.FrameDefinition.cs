@@ -14,14 +14,14 @@ namespace LORMELIA
 
 			/// <summary>
 			/// The frame whose start parameters begin with prefix ("frame2." for frame2, "" for every frame);
-			/// the frameset's own parameters are left out.
+			/// the frameset's own parameters are left out of the shared ones.
 			/// </summary>
 			public FrameDefinition(string page, NameValueCollection startParameters, string prefix)
 			{
 				this.page = page;
 				foreach (string key in startParameters.AllKeys)
 				{
-					if (key == null || !key.StartsWith(prefix) || isFramesetParameter(key.Substring(prefix.Length)))
+					if (key == null || !key.StartsWith(prefix) || (prefix.Length == 0 && isFramesetParameter(key)))
 						continue;
 					parameters[key.Substring(prefix.Length)] = startParameters[key];
 				}

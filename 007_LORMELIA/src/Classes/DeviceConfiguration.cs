@@ -14,10 +14,10 @@ namespace LORMELIA.Classes
 		#region Parameters
 		public string deviceId;
 		public string displayName;
-		public string titleText;
+		public string titleText = "";
 		public DeviceSubtype deviceSubtype;
 		public VirtualMatrixType typeId;
-		public string EngineVersion;
+		public string EngineVersion = "";
 		public bool isMobile;
 		public string userName;
 
@@ -29,7 +29,7 @@ namespace LORMELIA.Classes
 		public bool requestCert;
 		public string matrixUrl;
 		public string deviceUrl;
-		public string cameraOutput;
+		public string cameraOutput = "";
 
 		/// <summary>
 		/// The stream type the player starts with: 0 default, 1 H.264, 2 MJPEG, 3 MSE.
