@@ -284,6 +284,23 @@ namespace Ixdalin.Tests
 		}
 
 		[Fact]
+		public void OutputChosenAgainKeepsTheConnectedCameraAndItsPtz()
+		{
+			DecoderViewModel vm = Open("Monitor 1");
+			DecoderController c = vm.Controller;
+			c.Output = "Monitor 1";
+			vm.ConnectCamera("service:secret@127.0.0.1", "Entrance", new StreamParameters(), 1);
+			Pump();
+			Assert.Equal("1@127.0.0.1", c.ConnectedCameraKeys[0]);
+			PTZValues ptz = new PTZValues();
+			ptz.InitDefault();
+			ptz.ModelNameId = ModelName.Ixdalin_AutoDome;
+			c.TogglePTZ(c.GetChannelMappedToCameo(1), ptz);
+			Assert.Equal(1, c.ActivePTZChannel);
+			vm.Disconnect();
+		}
+
+		[Fact]
 		public void PtzOnATileTakesTheLeaseWithTheFirstCommandAndShowsItsUser()
 		{
 			// the camera's rcp.xml (stubs/RcpDevice), unless it already answers for another test

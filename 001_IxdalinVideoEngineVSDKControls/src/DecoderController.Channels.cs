@@ -25,6 +25,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
 
             try
             {
+                ReleaseChannelObjectReferences();
                 Live.VideoOutput output = DeviceProxyObject.VideoOutputs[InOutIndex];
                 Ixdalin.VideoSDK.GCALib.IVideoOutputChannels channels = output.Channels;
                 int iChannels = channels.Count;
