@@ -359,7 +359,7 @@ namespace Ixdalin.Tests
 		{
 			Run(delegate
 			{
-				AddLine(1);
+				TLLine line = AddLine(1);
 				ShowLastHour();
 				Seek(Ago(45));
 
@@ -370,6 +370,10 @@ namespace Ixdalin.Tests
 				// Within 2 s a second press goes on from the mark found, not from the position.
 				m_panel.SeekPreviousMark(MarkTypes.MotionRecording);
 				Assert.Equal(Ago(300), PlaybackTime, TimeSpan.FromSeconds(15));
+				// A bookmark the host adds to the line.
+				line.Marks.Add(new TLMark(MarkTypes.Bookmark, new TimeInterval64(Ago(200), Ago(200)), "Host"));
+				m_panel.SeekNextMark(MarkTypes.Bookmark);
+				Assert.Equal(Ago(200), PlaybackTime, TimeSpan.FromSeconds(1));
 			});
 		}
 

@@ -6,7 +6,7 @@ namespace Ixdalin.VideoSDK.Timeline
     /// One mark of a line or of a search buffer. The millisecond offsets of its bounds are kept
     /// beside the interval, so the many comparisons of the hop and seek code need no conversion.
     /// </summary>
-    internal class TLMark : IMark
+    public class TLMark : IMark
     {
         private ITimeInterval m_timeInterval;
         private MarkTypes m_type;
