@@ -110,6 +110,14 @@ namespace Ixdalin.Tests
 		}
 
 		[Fact]
+		public void ConnectToADeviceThatCannotBeReachedFails()
+		{
+			CameoControl cameo = Tile(false);
+			Assert.Equal("Cannot connect to the device.", Assert.ThrowsAny<Exception>(() => cameo.Connect("service:secret@127.0.0.77", ProgId)).Message);
+			Assert.False(cameo.IsConnected);
+		}
+
+		[Fact]
 		public void StreamSettingsHoldAfterTheirReconnect()
 		{
 			CameoControl cameo = Tile();

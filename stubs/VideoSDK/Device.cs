@@ -117,7 +117,7 @@ namespace Ixdalin.VideoSDK.Device
 
 		/// <summary>
 		/// Connects to the device of the description file that the URL names. The proxy's state
-		/// tells the result: CrUnknownHost for an address the file lacks, InvalidCredentials for a
+		/// tells the result: NetworkError for an address the file lacks, InvalidCredentials for a
 		/// wrong user or password, else connected.
 		/// </summary>
 		public DeviceProxy Connect(string URL, string ProgID)
@@ -158,7 +158,7 @@ namespace Ixdalin.VideoSDK.Device
 			DeviceDescription device = DeviceDescription.Find(sUrl, out sUser, out sPassword);
 			if (device == null)
 			{
-				SetState(ConnectResultEnum.CrUnknownHost);
+				SetState(ConnectResultEnum.NetworkError);
 				return;
 			}
 			if (device.Password != "" && (sUser != device.User || sPassword != device.Password))
