@@ -65,14 +65,15 @@ namespace Ixdalin.Tests
 		}
 
 		[Fact]
-		public void NonNumericMonitorIsLoggedToTheEventLogAndTheWindowStillOpens()
+		public void NonNumericMonitorIsLoggedAndTheWindowStillOpensAndAnswers()
 		{
 			using(FormVideoEngineProcess form = new FormVideoEngineProcess(new[] { _sUrl, "user", csLicence, "left" }))
 			{
 				Assert.Equal("Vie Process", form.Text);
-				Assert.Equal("", LogText());
+				Assert.Contains("<Exception Type=\"System.FormatException\">", LogText());
 				EventLog eventLog = new EventLog("Application");
 				Assert.Contains("System.FormatException", eventLog.Entries[eventLog.Entries.Count - 1].Message);
+				Assert.Equal(1, Send(form, "<Unknown/>"));
 			}
 		}
 

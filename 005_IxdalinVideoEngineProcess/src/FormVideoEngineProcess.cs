@@ -54,6 +54,7 @@ namespace Ixdalin.VideoEngine.Process
         // args must hold URL, user, licence string and monitor number in that order. Any failure
         // in this block is only logged, and the form still opens, possibly without a page.
         _videoEnginePath = args[0];
+        _logManager = new LogManager(Resources.LogPath, Resources.LogName, _videoEnginePath);
         sOrigUserName = args[1];
         string sUserName = sOrigUserName;
         // A '#' in the user name stands for a space. For example, "A#B" becomes "A B".
@@ -65,7 +66,6 @@ namespace Ixdalin.VideoEngine.Process
         // The monitor number counts from 1. Non-numeric text makes Convert.ToInt32 throw.
         int nTargetMonitor = Convert.ToInt32(args[3]);
 
-        _logManager = new LogManager(Resources.LogPath, Resources.LogName, _videoEnginePath);
         _logManager.WriteLine("Initializing VideoEngine.Process.exe with following arguments:");
         _logManager.WriteLine(string.Format("\tVideo Engine URL:\t{0}", _videoEnginePath));
         _logManager.WriteLine(string.Format("\t\tBIS user:\t{0}", sUserName));
