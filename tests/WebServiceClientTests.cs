@@ -78,6 +78,11 @@ namespace Ixdalin.Tests
 			Assert.Equal("OK", _client.DeleteFile("delete.aspx", "file", "gone.txt"));
 			Assert.False(File.Exists(Path.Combine(_service.Folder, "gone.txt")));
 			Assert.Throws<WebException>(() => _client.DeleteFile("delete.aspx", "file", "gone.txt"));
+
+			// a name with a space, '&', '+' and '#' reaches the server whole
+			_client.UploadFile("upload.aspx", LocalFile("a b&c+d#e.txt", new byte[] { 65 }));
+			Assert.Equal("OK", _client.DeleteFile("delete.aspx", "file", "a b&c+d#e.txt"));
+			Assert.False(File.Exists(Path.Combine(_service.Folder, "a b&c+d#e.txt")));
 		}
 
 		[Fact]

@@ -173,9 +173,9 @@ namespace Ixdalin.VideoEngine.VSDKControls
 				throw new Exception("Please set the property 'WebServiceUrl' first!");
 			}
 
-			// Delete is a GET with one query parameter. For example, page "del.aspx", param "file"
-			// and name "a.jpg" give base/del.aspx?file=a.jpg.
-			String sServerPath = String.Format("{0}/{1}?{2}={3}", WebServiceUrl, sWebServicePage, sParamName, sFileName);
+			// Delete is a GET with one query parameter, its value escaped. For example, page
+			// "del.aspx", param "file" and name "a b.jpg" give base/del.aspx?file=a%20b.jpg.
+			String sServerPath = String.Format("{0}/{1}?{2}={3}", WebServiceUrl, sWebServicePage, sParamName, Uri.EscapeDataString(sFileName));
 
 			WebClient call = new WebClient();
 			try
