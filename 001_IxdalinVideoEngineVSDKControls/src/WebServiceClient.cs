@@ -156,6 +156,8 @@ namespace Ixdalin.VideoEngine.VSDKControls
 				if (length > 0)
 					responseData.Append(buffer, 0, length);
 			}
+			sr.Close();
+			response.Close();
 
 			String sTemp = responseData.ToString().Trim();
 			return sTemp;
