@@ -276,6 +276,14 @@ namespace Ixdalin.VideoEngine.VSDKControls
 			set
 			{
 				_bInactive = value;
+				OnPropertyChanged("ConnectionLossVisibility");
+				OnPropertyChanged("DropCursorName");
+				CameoClickCommand.RaiseCanExecuteChanged();
+				CameoDoubleClickCommand.RaiseCanExecuteChanged();
+				CameoDragEnterCommand.RaiseCanExecuteChanged();
+				CameoDragLeaveCommand.RaiseCanExecuteChanged();
+				CameoDragOverCommand.RaiseCanExecuteChanged();
+				CameoDropCommand.RaiseCanExecuteChanged();
 			}
 		}
 
