@@ -839,6 +839,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
                 _cameos[i].CameoClick -= new DecoderCameoEventHandler(decoderCameo_CameoClick);
                 _cameos[i].CameoDoubleClick -= new DecoderCameoEventHandler(decoderCameo_CameoDoubleClick);
                 _cameos[i].Disconnect -= new DecoderCameoEventHandler(decoderCameo_Disconnect);
+                _cameos[i].SequenceStartStop -= new DecoderCameoEventHandler(decoderCameo_SequenceStartStop);
                 _cameos[i].Drop -= new DecoderCameoEventHandler(decoderCameo_Drop);
             }
             _cameos.Clear();
