@@ -1797,10 +1797,9 @@ namespace Ixdalin.VideoEngine.VSDKControls
             }
             
             string sCameraKey = null;
-            // The key is built from the raw SourceURL here, while RefreshChannelValues builds it
-            // from the IP extracted from the URL.
+            // The key is built from the IP extracted from the SourceURL, as in RefreshChannelValues.
             if (bConnection && ms2 != null)
-                sCameraKey = string.Format("{0}@{1}", sSourceID, sSourceURL);
+                sCameraKey = string.Format("{0}@{1}", sSourceID, VSDKCommon.GetIPFromConnectionString(sSourceURL, false));
 
             // JustConnected is set by this controller right before it calls ConnectTo. The device
             // event that follows only clears the flag and does not wipe the channel state that was
