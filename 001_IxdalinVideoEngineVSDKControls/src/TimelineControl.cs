@@ -448,9 +448,9 @@ namespace Ixdalin.VideoEngine.VSDKControls
             p.X += (Width - _frmToolbar.Width) / 2;
             p.Y += Height;
                         
-            // If the toolbar would run past the working area's height, it opens above the control
-            // instead.
-            if ((p.Y + _frmToolbar.Height) > Screen.GetWorkingArea(p).Height)
+            // If the toolbar would run past the working area's bottom edge, it opens above the
+            // control instead.
+            if ((p.Y + _frmToolbar.Height) > Screen.GetWorkingArea(p).Bottom)
             {
                 p.Y -= (Height + _frmToolbar.Height);
             }            
