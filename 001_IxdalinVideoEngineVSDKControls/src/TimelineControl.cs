@@ -518,11 +518,13 @@ namespace Ixdalin.VideoEngine.VSDKControls
 
 
                 case TimelineToolbarItem.ZoomIn:
+                    // At the limit the command does nothing, also when the host sends it.
+                    if (_iZoom == ciMaxZoom)
+                        break;
+
                     timeline.ZoomIn();
                     _iZoom++;
 
-                    // timeline.ZoomIn runs before this check. Only the disabled button keeps
-                    // _iZoom within the limits.
                     if (_iZoom == ciMaxZoom)
                     {
                         _frmToolbar.EnableZoomIn(false);
@@ -532,6 +534,9 @@ namespace Ixdalin.VideoEngine.VSDKControls
                     break;
 
                 case TimelineToolbarItem.ZoomOut:
+                    if (_iZoom == ciMinZoom)
+                        break;
+
                     timeline.ZoomOut();
                     _iZoom--;
 
