@@ -210,6 +210,31 @@ namespace Ixdalin.Tests
 		}
 
 		[Fact]
+		public void ARequestDuringTheAnswerWaitsUntilTheSearchReportsDone()
+		{
+			Run(delegate
+			{
+				TLDatabaseReader reader = new TLDatabaseReader(m_db, 1);
+				SearchSession session = (SearchSession)typeof(TLDatabaseReader).GetField("ssTimeline", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(reader);
+				Delegate progress = (Delegate)typeof(SearchSession).GetField("Progress", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(session);
+				DateTime? startAtHalf = null;
+				session.TimelineAvailable += delegate
+				{
+					if (startAtHalf != null) return;
+					// A new view while the answer comes in, then the recorder reports the search half done.
+					reader.StartTLSearch(new TimeInterval(Ago(5), m_now), null, 600);
+					progress.DynamicInvoke(50, session);
+					startAtHalf = session.StartTimeFilter.UTC;
+				};
+				reader.StartTLSearch(new TimeInterval(Ago(60), m_now), null, 600);
+				m_context.Run();
+
+				Assert.Equal(Ago(120), startAtHalf);
+				Assert.Equal(Ago(10), session.StartTimeFilter.UTC);
+			});
+		}
+
+		[Fact]
 		public void ZoomAndScrollThroughRulerAndScrollbar()
 		{
 			Run(delegate

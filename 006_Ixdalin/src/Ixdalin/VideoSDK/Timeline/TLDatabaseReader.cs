@@ -67,15 +67,15 @@ namespace Ixdalin.VideoSDK.Timeline
 
 		 private void OnTimelineProgress(Int32 Progress, SearchSession pSearchSession)
 		 {
-			  // Only completion of this reader's timeline session clears the running flag.
-			  // Progress from other sessions can still start a pending search.
+			  // Only completion of this reader's timeline session clears the running flag, and
+			  // only then does a pending search start.
 			  if (Progress == 100 && pSearchSession == ssTimeline)
 			  {
 				  m_searchRunning = false;
 			  }
 
 
-			  if (m_searchPending)
+			  if (m_searchPending && !m_searchRunning)
 				  StartTLSearchImpl();
 		 }
 
