@@ -29,6 +29,7 @@ namespace Ixdalin.VideoSDK.Timeline
 		 private TLMarkCollection marksVideoLoss;
 		 private TLMarkCollection marksVideoSignal;
 		 private TLMarkCollection marksOffline;
+		 private readonly object m_marksLock = new object(); // Guards swapping the collections above
 
 		 private TimeInterval minSearchRange;
 
@@ -93,7 +94,7 @@ namespace Ixdalin.VideoSDK.Timeline
 			 {
 				 // The lock only guards reading the reference. Callers use the returned collection
 				 // without holding it.
-				 lock (marksVideoRecorded)
+				 lock (m_marksLock)
 				 {
 					 return marksVideoRecorded;
 				 }
@@ -106,7 +107,7 @@ namespace Ixdalin.VideoSDK.Timeline
 		 {
 			 get
 			 {
-				 lock (marksMotion)
+				 lock (m_marksLock)
 				 {
 					 return marksMotion;
 				 }
@@ -119,7 +120,7 @@ namespace Ixdalin.VideoSDK.Timeline
 		 {
 			 get
 			 {
-				 lock (marksAudioRecorded)
+				 lock (m_marksLock)
 				 {
 					 return marksAudioRecorded;
 				 }
@@ -132,7 +133,7 @@ namespace Ixdalin.VideoSDK.Timeline
 		 {
 			 get
 			 {
-				 lock (marksContact)
+				 lock (m_marksLock)
 				 {
 					 return marksContact;
 				 }
@@ -145,7 +146,7 @@ namespace Ixdalin.VideoSDK.Timeline
 		 {
 			 get
 			 {
-				 lock (marksNone)
+				 lock (m_marksLock)
 				 {
 					 return marksNone;
 				 }
@@ -158,7 +159,7 @@ namespace Ixdalin.VideoSDK.Timeline
 		 {
 			 get
 			 {
-				 lock (marksProtected)
+				 lock (m_marksLock)
 				 {
 					 return marksProtected;
 				 }
@@ -171,7 +172,7 @@ namespace Ixdalin.VideoSDK.Timeline
 		 {
 			 get
 			 {
-				 lock (marksRelay)
+				 lock (m_marksLock)
 				 {
 					 return marksRelay;
 				 }
@@ -184,7 +185,7 @@ namespace Ixdalin.VideoSDK.Timeline
 		 {
 			 get
 			 {
-				 lock (marksSystem)
+				 lock (m_marksLock)
 				 {
 					 return marksSystem;
 				 }
@@ -197,7 +198,7 @@ namespace Ixdalin.VideoSDK.Timeline
 		 {
 			 get
 			 {
-				 lock (marksVideoLoss)
+				 lock (m_marksLock)
 				 {
 					 return marksVideoLoss;
 				 }
@@ -210,7 +211,7 @@ namespace Ixdalin.VideoSDK.Timeline
 		 {
 			 get
 			 {
-				 lock (marksVideoSignal)
+				 lock (m_marksLock)
 				 {
 					 return marksVideoSignal;
 				 }
@@ -223,7 +224,7 @@ namespace Ixdalin.VideoSDK.Timeline
 		 {
 			 get 
 			 {
-				 lock (marksOffline)
+				 lock (m_marksLock)
 				 {
 					 return marksOffline;
 				 }
@@ -521,92 +522,80 @@ namespace Ixdalin.VideoSDK.Timeline
 
 			  tlcVRK = getTimelineData(Result, resStartTime, resEndTime, resColCount, resRowCount, arr, EventTypeEnum.eteVideoRecorded);
 
-			  // Each collection is built outside its lock and then swapped inside it. The old
-			  // collection is disposed, so references taken from the getters earlier point at
-			  // disposed objects.
-			  lock (marksVideoRecorded)
+			  // Each collection is built outside the lock and then swapped inside it. The old
+			  // collection is left as it is, so callers still holding it from a getter keep its marks.
+			  lock (m_marksLock)
 			  {
-				  marksVideoRecorded.Dispose();
 				  marksVideoRecorded = tlcVRK;
 			  }
 
 			  tlcMT = getTimelineData(Result, resStartTime, resEndTime, resColCount, resRowCount, arr, EventTypeEnum.eteMotion);
 
-			  lock (marksMotion)
+			  lock (m_marksLock)
 			  {
-				  marksMotion.Dispose();
 				  marksMotion = tlcMT;
 			  }
 
 			  tlcAR = getTimelineData(Result, resStartTime, resEndTime, resColCount, resRowCount, arr, EventTypeEnum.eteAudioRecorded);
 
-			  lock (marksAudioRecorded)
+			  lock (m_marksLock)
 			  {
-				  marksAudioRecorded.Dispose();
 				  marksAudioRecorded = tlcAR;
 			  }
 
 			  tlcCT = getTimelineData(Result, resStartTime, resEndTime, resColCount, resRowCount, arr, EventTypeEnum.eteContact);
 
-			  lock (marksContact)
+			  lock (m_marksLock)
 			  {
-				  marksContact.Dispose();
 				  marksContact = tlcCT;
 			  }
 
 			  tlcNone = getTimelineData(Result, resStartTime, resEndTime, resColCount, resRowCount, arr, EventTypeEnum.eteNone);
 
-			  lock (marksNone)
+			  lock (m_marksLock)
 			  {
-				  marksNone.Dispose();
 				  marksNone = tlcNone;
 			  }
 
 			  tlcP = getTimelineData(Result, resStartTime, resEndTime, resColCount, resRowCount, arr, EventTypeEnum.eteProtected);
 
-			  lock (marksProtected)
+			  lock (m_marksLock)
 			  {
-				  marksProtected.Dispose();
 				  marksProtected = tlcP;
 			  }
 
 			  tlcRL = getTimelineData(Result, resStartTime, resEndTime, resColCount, resRowCount, arr, EventTypeEnum.eteRelay);
 
-			  lock (marksRelay)
+			  lock (m_marksLock)
 			  {
-				  marksRelay.Dispose();
 				  marksRelay = tlcRL;
 			  }
 
 			  tlcSys = getTimelineData(Result, resStartTime, resEndTime, resColCount, resRowCount, arr, EventTypeEnum.eteSystem);
 
-			  lock (marksSystem)
+			  lock (m_marksLock)
 			  {
-				  marksSystem.Dispose();
 				  marksSystem = tlcSys;
 			  }
 
 			  tlcVL = getTimelineData(Result, resStartTime, resEndTime, resColCount, resRowCount, arr, EventTypeEnum.eteVideoLoss);
 
-			  lock (marksVideoLoss)
+			  lock (m_marksLock)
 			  {
-				  marksVideoLoss.Dispose();
 				  marksVideoLoss = tlcVL;
 			  }
 
 			  tlcVSG = getTimelineData(Result, resStartTime, resEndTime, resColCount, resRowCount, arr, EventTypeEnum.eteVideoSignal);
 
-			  lock (marksVideoSignal)
+			  lock (m_marksLock)
 			  {
-				  marksVideoSignal.Dispose();
 				  marksVideoSignal = tlcVSG;
 			  }
 
 			  tlcOffline = getTimelineData(Result, resStartTime, resEndTime, resColCount, resRowCount, arr, EventTypeEnum.eteOffline);
 
-			  lock (marksOffline)
+			  lock (m_marksLock)
 			  {
-				  marksOffline.Dispose();
 				  marksOffline = tlcOffline;
 			  }
 
