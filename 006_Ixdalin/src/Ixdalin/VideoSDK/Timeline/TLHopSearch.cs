@@ -22,6 +22,10 @@ namespace Ixdalin.VideoSDK.Timeline
         private TLMarkCollection m_hopBuffer;
         private Dictionary<object, TLMarkCollection> m_hopBufferSorted;
         /// <summary>
+        /// Lock of HopBufferSorted: a reader waits until a published set is sorted.
+        /// </summary>
+        private readonly object m_hopBufferSortedLock = new object();
+        /// <summary>
         /// Results of a search still running are collected here. They are moved into m_hopBuffer
         /// only when both required sessions have finished, so readers never see a partly filled
         /// buffer.
@@ -526,7 +530,7 @@ namespace Ixdalin.VideoSDK.Timeline
         {
             get
             {
-                lock (this.m_hopBufferSorted)
+                lock (this.m_hopBufferSortedLock)
                 {
                     return this.m_hopBufferSorted;
                 }
@@ -538,7 +542,7 @@ namespace Ixdalin.VideoSDK.Timeline
             // next search sooner, before the user runs out of buffered events.
             set
             {
-                lock (this.m_hopBufferSorted)
+                lock (this.m_hopBufferSortedLock)
                 {
                     this.m_hopBufferSorted = value;
                     foreach (MarkTypes types in this.m_hopBufferSorted.Keys)
