@@ -104,9 +104,8 @@ namespace Ixdalin.VideoSDK.Timeline
         public static Assembly ResourceAssembly
         {
             get { return resourceAssembly; }
-            // Changing the assembly does not flush the image cache: names already loaded keep
-            // returning the images from the previous assembly.
-            set { resourceAssembly = value; }
+            // Changing the assembly empties the image cache, so names are loaded from the new one.
+            set { resourceAssembly = value; images.Clear(); }
         }
 
         /// <summary>
