@@ -30,8 +30,12 @@ namespace Ixdalin.VideoSDK.Timeline
             // control sits.
             if (this.images.IsEmpty)
             {
-                pe.Graphics.FillRectangle(new SolidBrush(this.BackColor), this.ClientRectangle);
-                pe.Graphics.DrawRectangle(new Pen(this.ForeColor), this.ClientRectangle);
+                using (SolidBrush brush = new SolidBrush(this.BackColor))
+                using (Pen pen = new Pen(this.ForeColor))
+                {
+                    pe.Graphics.FillRectangle(brush, this.ClientRectangle);
+                    pe.Graphics.DrawRectangle(pen, this.ClientRectangle);
+                }
             }
             else
             {

@@ -13,10 +13,12 @@ namespace Ixdalin.VideoSDK.Timeline
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
             object obj2 = value;
-            ImageView view = new ImageView();
-            if (view.ShowDialog() == DialogResult.OK)
+            using (ImageView view = new ImageView())
             {
-                obj2 = view.SelectedImage;
+                if (view.ShowDialog() == DialogResult.OK)
+                {
+                    obj2 = view.SelectedImage;
+                }
             }
             return obj2;
         }

@@ -120,9 +120,9 @@ namespace Ixdalin.VideoSDK.Timeline
                 if (this.Width > 2)
                 {
                     Graphics gp = e.Graphics;
-                    // These pens are created on every paint and are not disposed here.
-                    Pen white = new Pen(Color.White);
-                    Pen black = new Pen(Color.Black);
+                    // The system's shared pens, which need no disposing.
+                    Pen white = Pens.White;
+                    Pen black = Pens.Black;
                     // The right and bottom edges are drawn black and the left and top edges white,
                     // which gives a raised look. Each white line stops one pixel short so it does
                     // not overwrite the black corner pixel.
