@@ -126,6 +126,7 @@ namespace Ixdalin.VideoSDK.Timeline
             if (nonNegativeDiff * sign <= dt)
             {
                 current = target;
+                velocity = 0;
                 return;
             }
 
