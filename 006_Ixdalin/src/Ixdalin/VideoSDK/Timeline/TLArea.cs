@@ -750,6 +750,7 @@ namespace Ixdalin.VideoSDK.Timeline
                                     break;
                                 }
                             }
+                            this.scrollbar.Maximum = this.tlItems.Count - 1;
                             this.FitTimeLineItems();
                             break;
                     }
