@@ -1451,7 +1451,7 @@ namespace Ixdalin.VideoSDK.Timeline
                     else if (this.m_playbackSpeed < 0 &&
                         (msUtc > this.m_minHopTimeJumpMs2000) &&
                         (msUtc < this.m_maxHopTimeMs2000) &&
-                        this.m_minHopTimeJumpMs2000 != this.m_maxHopTimeJumpInitMs2000)
+                        this.m_minHopTimeJumpMs2000 != this.m_minHopTimeJumpInitMs2000)
                     {
                         this.SeekPreviousMarkEnd(this.m_hopFilterWork);
                         return;
