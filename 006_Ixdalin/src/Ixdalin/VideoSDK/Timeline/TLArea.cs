@@ -1141,7 +1141,7 @@ namespace Ixdalin.VideoSDK.Timeline
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                Logger.LogMessage("TLArea", "NextFrame", "Exception", ex.ToString());
             }
         }
         private void PreviousFrame()
