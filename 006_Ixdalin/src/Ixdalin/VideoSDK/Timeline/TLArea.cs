@@ -750,6 +750,7 @@ namespace Ixdalin.VideoSDK.Timeline
                                     break;
                                 }
                             }
+                            this.scrollbar.Maximum = this.tlItems.Count - 1;
                             this.FitTimeLineItems();
                             break;
                     }
@@ -1140,7 +1141,7 @@ namespace Ixdalin.VideoSDK.Timeline
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                Logger.LogMessage("TLArea", "NextFrame", "Exception", ex.ToString());
             }
         }
         private void PreviousFrame()
@@ -1450,7 +1451,7 @@ namespace Ixdalin.VideoSDK.Timeline
                     else if (this.m_playbackSpeed < 0 &&
                         (msUtc > this.m_minHopTimeJumpMs2000) &&
                         (msUtc < this.m_maxHopTimeMs2000) &&
-                        this.m_minHopTimeJumpMs2000 != this.m_maxHopTimeJumpInitMs2000)
+                        this.m_minHopTimeJumpMs2000 != this.m_minHopTimeJumpInitMs2000)
                     {
                         this.SeekPreviousMarkEnd(this.m_hopFilterWork);
                         return;
