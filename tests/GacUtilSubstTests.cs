@@ -78,12 +78,12 @@ namespace Ixdalin.Tests
 		}
 
 		[Fact]
-		public void UsageWithoutArgumentsFailsAndForAnUnknownSwitchSucceeds()
+		public void UsageWithoutArgumentsOrForAnUnknownSwitchFails()
 		{
 			string output;
 			Assert.Equal(1, Run(out output, _sTemp));
 			Assert.StartsWith("Usage:", output);
-			Assert.Equal(0, Run(out output, _sTemp, "/I"));
+			Assert.Equal(1, Run(out output, _sTemp, "/I", "foo"));
 			Assert.StartsWith("Usage:", output);
 		}
 	}

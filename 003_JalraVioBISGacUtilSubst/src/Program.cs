@@ -67,9 +67,10 @@ namespace JalraVio.BIS.GacUtilSubst
                 }
                 else
                 {
-                    // An unrecognised command prints usage but still falls through to exit code 0,
-                    // unlike the no-argument and wrong-count cases.
+                    // An unrecognised command prints usage and fails, like the no-argument and
+                    // wrong-count cases.
                     WriteHelp();
+                    return 1;
                 }
             }
             else //no arguments
