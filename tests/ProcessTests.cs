@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Ixdalin.VideoEngine.Process;
@@ -135,7 +136,10 @@ namespace Ixdalin.Tests
 			using(Process client = Process.Start(bisClient, "30"))
 			using(FormVideoEngineProcess form = new FormVideoEngineProcess(new[] { _sUrl, "user", csLicence, "1" }))
 			{
+				int exitedThread = 0;
 				form.Show();
+				((Process)typeof(FormVideoEngineProcess).GetField("_bisClientProcess", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Exited +=
+					delegate { exitedThread = Thread.CurrentThread.ManagedThreadId; };
 				client.Kill();
 				Stopwatch watch = Stopwatch.StartNew();
 				while(!form.IsDisposed && watch.ElapsedMilliseconds < 10000)
@@ -143,6 +147,8 @@ namespace Ixdalin.Tests
 					Application.DoEvents();
 				}
 				Assert.True(form.IsDisposed);
+				// Exited comes from a pool thread; the form handles it on its own thread.
+				Assert.Equal(Thread.CurrentThread.ManagedThreadId, exitedThread);
 			}
 			Directory.Delete(Path.GetDirectoryName(bisClient), true);
 		}

@@ -136,7 +136,8 @@ namespace Ixdalin.VideoEngine.Process
         if (bisClientProcesses.Length == 1)
         {
           _bisClientProcess = bisClientProcesses[0];
-          // Exited is raised only while EnableRaisingEvents is true.
+          // Exited is raised only while EnableRaisingEvents is true, and on this form's thread.
+          _bisClientProcess.SynchronizingObject = this;
           _bisClientProcess.EnableRaisingEvents = true;
           _bisClientProcess.Exited += new EventHandler(_bisClientProcess_Exited);
         }
