@@ -79,7 +79,9 @@ namespace Ixdalin.VideoEngine.Process
       e.Graphics.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
       e.Graphics.DrawString(_sWatermarkText, watermarkFontOld, watermarkBrush, point, drawFormat);
 
+      drawFormat.Dispose();
       watermarkFontOld.Dispose();
+      watermarkFont.Dispose();
       watermarkBrush.Dispose();
     }
 
