@@ -162,7 +162,7 @@ namespace Ixdalin.VideoEngine.Process
         CultureInfo ci = CultureInfo.InvariantCulture;
         string sExceptionMessage = "Exception: " + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name + ". " + "\nException Details: {0} ";
         string sEvent = string.Format(ci, sExceptionMessage, xmlEx.ToString());
-        EventLog.WriteEntry("VideoEngineProcess", sEvent, EventLogEntryType.Error);
+        WriteToEventLog(sEvent, EventLogEntryType.Error);
         if (_logManager != null)
         {
           _logManager.WriteLine(sEvent);
@@ -202,7 +202,10 @@ namespace Ixdalin.VideoEngine.Process
         string sExceptionMessage = "Exception: " + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name + ". " + "\nException Details: {0} ";
         string sEvent = string.Format(ci, sExceptionMessage, xmlEx.ToString());
         WriteToEventLog(sEvent, EventLogEntryType.Error);
-        _logManager.WriteLine(sEvent);
+        if (_logManager != null)
+        {
+          _logManager.WriteLine(sEvent);
+        }
         // An exception while unpacking still answers 1, so the sender sees a failure.
         message.Result = (IntPtr)1;
       }
