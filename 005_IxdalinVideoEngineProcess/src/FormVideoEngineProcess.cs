@@ -87,8 +87,8 @@ namespace Ixdalin.VideoEngine.Process
         {
             Screen sc = Screen.PrimaryScreen;
             Rectangle workingArea = sc.WorkingArea;
-            bounds.X = workingArea.Width - bounds.Width;
-            bounds.Y = sc.WorkingArea.Height - bounds.Height;
+            bounds.X = workingArea.Right - bounds.Width;
+            bounds.Y = sc.WorkingArea.Bottom - bounds.Height;
         }
         else
         {
@@ -123,9 +123,9 @@ namespace Ixdalin.VideoEngine.Process
           Rectangle workingArea = targetScreen.WorkingArea;
           bounds = workingArea;
           // The width is the target's working width plus the full width of each extra screen to
-          // its right. For example, 1920 + 1 x 1920 = 3840 for a span of 2. The height stays at
-          // the target's working height.
-          bounds.Width = workingArea.Width + (nMonitorNumber - 1) * targetScreen.Bounds.Width;
+          // its right. For example, 1920 + 1280 = 3200 for a span of 2 when the next screen is 1280
+          // wide. The height stays at the target's working height.
+          bounds.Width = workingArea.Width + screens.Skip(nTargetMonitor).Take(nMonitorNumber - 1).Sum(item => item.Bounds.Width);
         }
         Location = bounds.Location;
         Size = bounds.Size;
