@@ -87,8 +87,8 @@ namespace Ixdalin.VideoEngine.Process
         {
             Screen sc = Screen.PrimaryScreen;
             Rectangle workingArea = sc.WorkingArea;
-            bounds.X = workingArea.Width - bounds.Width;
-            bounds.Y = sc.WorkingArea.Height - bounds.Height;
+            bounds.X = workingArea.Right - bounds.Width;
+            bounds.Y = sc.WorkingArea.Bottom - bounds.Height;
         }
         else
         {
@@ -123,9 +123,9 @@ namespace Ixdalin.VideoEngine.Process
           Rectangle workingArea = targetScreen.WorkingArea;
           bounds = workingArea;
           // The width is the target's working width plus the full width of each extra screen to
-          // its right. For example, 1920 + 1 x 1920 = 3840 for a span of 2. The height stays at
-          // the target's working height.
-          bounds.Width = workingArea.Width + (nMonitorNumber - 1) * targetScreen.Bounds.Width;
+          // its right. For example, 1920 + 1280 = 3200 for a span of 2 when the next screen is 1280
+          // wide. The height stays at the target's working height.
+          bounds.Width = workingArea.Width + screens.Skip(nTargetMonitor).Take(nMonitorNumber - 1).Sum(item => item.Bounds.Width);
         }
         Location = bounds.Location;
         Size = bounds.Size;
@@ -136,7 +136,8 @@ namespace Ixdalin.VideoEngine.Process
         if (bisClientProcesses.Length == 1)
         {
           _bisClientProcess = bisClientProcesses[0];
-          // Exited is raised only while EnableRaisingEvents is true.
+          // Exited is raised only while EnableRaisingEvents is true, and on this form's thread.
+          _bisClientProcess.SynchronizingObject = this;
           _bisClientProcess.EnableRaisingEvents = true;
           _bisClientProcess.Exited += new EventHandler(_bisClientProcess_Exited);
         }
@@ -161,7 +162,7 @@ namespace Ixdalin.VideoEngine.Process
         CultureInfo ci = CultureInfo.InvariantCulture;
         string sExceptionMessage = "Exception: " + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name + ". " + "\nException Details: {0} ";
         string sEvent = string.Format(ci, sExceptionMessage, xmlEx.ToString());
-        EventLog.WriteEntry("VideoEngineProcess", sEvent, EventLogEntryType.Error);
+        WriteToEventLog(sEvent, EventLogEntryType.Error);
         if (_logManager != null)
         {
           _logManager.WriteLine(sEvent);
@@ -201,7 +202,10 @@ namespace Ixdalin.VideoEngine.Process
         string sExceptionMessage = "Exception: " + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name + ". " + "\nException Details: {0} ";
         string sEvent = string.Format(ci, sExceptionMessage, xmlEx.ToString());
         WriteToEventLog(sEvent, EventLogEntryType.Error);
-        _logManager.WriteLine(sEvent);
+        if (_logManager != null)
+        {
+          _logManager.WriteLine(sEvent);
+        }
         // An exception while unpacking still answers 1, so the sender sees a failure.
         message.Result = (IntPtr)1;
       }
