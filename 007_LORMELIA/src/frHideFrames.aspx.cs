@@ -21,7 +21,7 @@ namespace LORMELIA
 
         #region Web Form Designer generated code
         /// <summary>
-        /// Only Page_Load is attached. base.OnInit is not called.
+        /// Only Page_Load is attached, then base.OnInit raises Init.
         /// </summary>
         protected override void OnInit(EventArgs e)
         {
@@ -29,6 +29,7 @@ namespace LORMELIA
             // CODEGEN: Dieser Aufruf ist für den ASP.NET Web Form-Designer erforderlich.
             //
             this.Load += new System.EventHandler(this.Page_Load);
+            base.OnInit(e);
         }
 
         void InitializeComponent()
