@@ -98,7 +98,7 @@ namespace ClientDeploy
             System.Web.HttpBrowserCapabilities browser = Request.Browser;
             String sBrowserName = LocRM.GetString("Browser") + " ";
             // Matches tokens such as "Trident/7.0".
-            Match m = Regex.Match(Request.UserAgent, @"Trident\/\d{1,2}\.\d", RegexOptions.IgnoreCase); // FROM IE11 ON USER AGENT
+            Match m = Regex.Match(Request.UserAgent ?? "", @"Trident\/\d{1,2}\.\d", RegexOptions.IgnoreCase); // FROM IE11 ON USER AGENT
             if (m.Success || browser.Browser == "IE")
             {
                 // IE detected 
@@ -128,8 +128,8 @@ namespace ClientDeploy
                 {
                     string OPERA = "OPR/";
                     string EDGE = "Edge/";
-                    Match opr = Regex.Match(Request.UserAgent, OPERA, RegexOptions.IgnoreCase);
-                    Match edge = Regex.Match(Request.UserAgent, EDGE, RegexOptions.IgnoreCase);
+                    Match opr = Regex.Match(Request.UserAgent ?? "", OPERA, RegexOptions.IgnoreCase);
+                    Match edge = Regex.Match(Request.UserAgent ?? "", EDGE, RegexOptions.IgnoreCase);
                     // OPR/ is tested before Edge/, so a user agent that has both is reported as
                     // Opera.
                     if (opr.Success)
