@@ -266,9 +266,11 @@ namespace ClientDeploy
             RegistryKey rk;
             try
             {
-                rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(pRegPath, false);
-                string tmpInt = (string)rk.GetValue(pRegKey, pDefaultRegStatus.ToString());
-                Boolean.TryParse(tmpInt, out logStatus);
+                using (rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(pRegPath, false))
+                {
+                    string tmpInt = (string)rk.GetValue(pRegKey, pDefaultRegStatus.ToString());
+                    Boolean.TryParse(tmpInt, out logStatus);
+                }
             }
             catch
             {
