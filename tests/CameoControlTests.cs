@@ -118,6 +118,25 @@ namespace Ixdalin.Tests
 		}
 
 		[Fact]
+		public void DisconnectWithoutAStreamReleasesTheDevice()
+		{
+			CameoControl cameo = Tile();
+			SharedDeviceProxy proxy = (SharedDeviceProxy)cameo.DeviceProxy;
+			cameo.Disconnect();
+			Assert.Equal(0, proxy.RefCount);
+		}
+
+		[Fact]
+		public void ATileWhosePageClosedReportsNoConnection()
+		{
+			CameoControl cameo = Tile();
+			cameo.ShowLive("Entrance");
+			_form.Close();
+			Assert.False(cameo.IsConnected);
+			Assert.Null(cameo.DeviceProxy);
+		}
+
+		[Fact]
 		public void StreamSettingsHoldAfterTheirReconnect()
 		{
 			CameoControl cameo = Tile();

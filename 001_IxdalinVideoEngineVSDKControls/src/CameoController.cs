@@ -535,11 +535,11 @@ namespace Ixdalin.VideoEngine.VSDKControls
                         return _archiveController;
 
                     default:
-                        if (_liveController.DeviceProxyObject != null)
+                        if (_liveController != null && _liveController.DeviceProxyObject != null)
                         {
                             return _liveController;
                         }
-                        if (_archiveController.DeviceProxyObject != null)
+                        if (_archiveController != null && _archiveController.DeviceProxyObject != null)
                         {
                             return _archiveController;
                         }
@@ -611,9 +611,10 @@ namespace Ixdalin.VideoEngine.VSDKControls
         /// </summary>
         public void Disconnect()
         {
-            // Teardown runs only once a playing mode has been set. A connection that never
-            // requested a stream keeps both children and their subscriptions.
-            if (_playingMode != PlayingMode.NotSet)
+            // Teardown runs once a playing mode has been set or a child holds a device proxy, so
+            // a connection that never requested a stream is closed too. A controller that never
+            // connected keeps both children and their subscriptions.
+            if (_playingMode != PlayingMode.NotSet || CurrentController != null)
             {
                 // The mode is cleared first so that properties read during the disconnects below
                 // take their NotSet fallbacks and do not route to a controller being torn down.
