@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Windows.Forms;
 using Ixdalin.Stubs;
 using Ixdalin.VideoEngine.VSDKControls;
@@ -62,17 +64,24 @@ namespace Ixdalin.Tests
 		}
 
 		/// <summary>The text the CGI result label shows for a command sent through the tile.</summary>
-		static string CgiResult(CameoControl cameo, string sQuery)
+		static string CgiResult(CameoControl cameo, string sQuery, string sHost = "127.0.0.1")
 		{
 			lock (typeof(CameoControlTests))
 			{
 				if (s_rcpDevice == null) s_rcpDevice = RcpDevice.Start(80);
 			}
 			Control label = cameo.Controls["lblCGI"];
-			cameo.SendCGICommand("http://127.0.0.1/rcp.xml?" + sQuery);
+			cameo.SendCGICommand("http://" + sHost + "/rcp.xml?" + sQuery);
 			string sSending = label.Text;
 			PumpUntil(() => label.Text != sSending);
 			return label.Text;
+		}
+
+		/// <summary>Runs the CGI timer's next tick now, as its interval would, if it is running.</summary>
+		static void TickCgiTimer(CameoControl cameo)
+		{
+			Timer timer = (Timer)typeof(CameoControl).GetField("timerCGI", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cameo);
+			if (timer.Enabled) typeof(Timer).GetMethod("OnTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(timer, new object[] { EventArgs.Empty });
 		}
 
 		static ArchiveResult CreateArchive(CameoControl cameo, string sCamera, string sSourceUrl)
@@ -187,6 +196,48 @@ namespace Ixdalin.Tests
 			other.ShowLive("Entrance");
 			Assert.Equal("N", CgiResult(other, sReadName));
 			Assert.Equal("CGI command failed: RCP_ERROR_INVALID_CMD", CgiResult(other, "command=0x0999&type=T_DWORD&direction=READ"));
+		}
+
+		[Fact]
+		public void CgiCommandsWithoutAReplyOrWithABrokenOne()
+		{
+			CameoControl cameo = Tile();
+			cameo.ShowLive("Entrance");
+			Control label = cameo.Controls["lblCGI"];
+			// takes requests and never answers
+			TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+			silent.Start();
+			// answers with a body broken off after its first chunk
+			TcpListener broken = new TcpListener(IPAddress.Loopback, 0);
+			broken.Start();
+			broken.BeginAcceptTcpClient(ar =>
+			{
+				using (TcpClient client = broken.EndAcceptTcpClient(ar))
+				{
+					NetworkStream stream = client.GetStream();
+					stream.Read(new byte[4096], 0, 4096);
+					byte[] reply = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\n\r\n5\r\n<rcp>\r\n");
+					stream.Write(reply, 0, reply.Length);
+				}
+			}, null);
+			try
+			{
+				string sSilent = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/rcp.xml?command=0x0084&type=T_OCTET&direction=READ";
+				Assert.StartsWith("CGI command failed: ", CgiResult(cameo, "command=0x0084&type=T_OCTET&direction=READ", "127.0.0.1:" + ((IPEndPoint)broken.LocalEndpoint).Port));
+				cameo.SendCGICommand(sSilent);
+				TickCgiTimer(cameo);
+				Assert.True(label.Visible);
+				Assert.Equal("The CGI command timed out.", label.Text);
+
+				cameo.SendCGICommand(sSilent);
+				cameo.Disconnect();
+				TickCgiTimer(cameo);
+			}
+			finally
+			{
+				silent.Stop();
+				broken.Stop();
+			}
 		}
 
 		[Fact]

@@ -148,10 +148,21 @@ namespace Ixdalin.VideoEngine.VSDKControls
             {
                 Stream commandStream = e.Result;
                 StreamReader streamReader = new StreamReader(commandStream);
-                string sData = streamReader.ReadToEnd();
-                commandStream.Close();
-                streamReader.Close();
-                args = EvaluateCGICommand(sData);
+                try
+                {
+                    string sData = streamReader.ReadToEnd();
+                    args = EvaluateCGICommand(sData);
+                }
+                catch (Exception ex) when (ex is IOException || ex is WebException)
+                {
+                    // A reply broken off while it is read is reported like a failed request.
+                    args = new CGICompletedEventArgs(false, ex.Message);
+                }
+                finally
+                {
+                    commandStream.Close();
+                    streamReader.Close();
+                }
             }
 
             OnCGICompleted(args);

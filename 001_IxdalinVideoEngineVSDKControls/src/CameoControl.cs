@@ -501,7 +501,11 @@ public class CameoControl : UserControl {
                 if(_controller!=null)  _controller.DeviceProxyObject.ArchiveCreationProgress -= new ProgressEventHandler(DeviceProxyObject_ArchiveCreationProgress);
                 _bArchiveCreationProgress = false;
             }
+            // A CGI command still awaiting its reply is dropped with the connection.
+            timerCGI.Stop();
+            lblCGI.Visible = false;
             if(_controller!=null) {
+                _controller.CGICompleted -= new CGICompletedEventHandler(_controller_CGICompleted);
                 _controller.Disconnect();
                 
                 // remove event subsriptions from the controller to release 
@@ -811,6 +815,9 @@ public class CameoControl : UserControl {
         lblCGI.Visible = true;
         // Refresh paints the label immediately, before SendCGICommand runs on this same thread.
         lblCGI.Refresh();
+        // The display of an earlier result left the timer at 10 s; each command waits 30 s for
+        // its reply.
+        timerCGI.Interval = 30000;
         timerCGI.Start();
         _controller.CGICompleted += new CGICompletedEventHandler(_controller_CGICompleted);
         _controller.SendCGICommand(sUrl);
