@@ -146,6 +146,19 @@ namespace Ixdalin.Tests
 		}
 
 		[Fact]
+		public void ADisconnectBeforeConnectAsyncLeavesTheLaterConnection()
+		{
+			CameoControl cameo = Tile(false);
+			bool? bOk = null;
+			cameo.Connected += (ok, text, url) => bOk = ok;
+			cameo.Disconnect();
+			cameo.ConnectAsync(Recorder, ProgId);
+			PumpUntil(() => bOk != null);
+			Assert.True(bOk);
+			Assert.True(cameo.IsConnected);
+		}
+
+		[Fact]
 		public void StreamSettingsHoldAfterTheirReconnect()
 		{
 			CameoControl cameo = Tile();

@@ -472,6 +472,8 @@ public class CameoControl : UserControl {
 
     /// <see cref="Ixdalin.VideoEngine.VSDKControls.CameoController.ConnectAsync(string, string)"/>
     public void ConnectAsync(String sUrl, String sProgID) {
+        // Only a Disconnect made while this connect is pending cancels it.
+        this.disconnectRequestedBeforeConnect = false;
         ((IBaseController)_controller).Connected += new ConnectEventHandler(_controller_Connected);
         // The Connected handler is added before the connect starts. It is one-shot and is removed
         // in _controller_Connected.
