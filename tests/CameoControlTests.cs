@@ -392,6 +392,7 @@ namespace Ixdalin.Tests
 		[InlineData("Camera 2 (lot)", "127.0.0.1", 2)]
 		[InlineData("Entrance", "nohost", -1)]
 		[InlineData("Track_9", null, -1)]
+		[InlineData("Camera 5", "127.0.0.1", -1)]
 		public void FindTrackMatchesTheCameraToATrack(string sCamera, string sSourceUrl, int iTrackId)
 		{
 			CameoControl cameo = Tile();

@@ -694,9 +694,9 @@ namespace Ixdalin.VideoEngine.VSDKControls
                 }
             }
             // Last resort: position in the unfiltered list. This is used only when the track count
-            // equals the video input count, so iCamera - 1 maps input N to track N. The index is
-            // not checked against the list count.
-            if (iCamera > 0 &&
+            // equals the video input count, so iCamera - 1 maps input N to track N. A camera
+            // number above the track count has no track there.
+            if (iCamera > 0 && iCamera <= alTracks.Count &&
                 alTracks.Count == this.DeviceProxyObject.VideoInputs.Count)
             {
                 this._track = (TrackInfo)alTracks[iCamera - 1];
