@@ -122,8 +122,11 @@ namespace Ixdalin.Tests
 		public void ConnectToADeviceThatCannotBeReachedFails()
 		{
 			CameoControl cameo = Tile(false);
+			int iOpen = DeviceProxy.Open;
 			Assert.Equal("Cannot connect to the device.", Assert.ThrowsAny<Exception>(() => cameo.Connect("service:secret@127.0.0.77", ProgId)).Message);
 			Assert.False(cameo.IsConnected);
+			// each attempt's proxy is closed
+			Assert.Equal(iOpen, DeviceProxy.Open);
 		}
 
 		[Fact]
@@ -143,6 +146,20 @@ namespace Ixdalin.Tests
 			_form.Close();
 			Assert.False(cameo.IsConnected);
 			Assert.Null(cameo.DeviceProxy);
+		}
+
+		[Fact]
+		public void ConnectAgainAfterTheLinkDroppedReleasesTheOldDevice()
+		{
+			CameoControl cameo = Tile();
+			cameo.ShowLive("Entrance");
+			SharedDeviceProxy proxy = (SharedDeviceProxy)cameo.DeviceProxy;
+			// the device ends the link
+			((DeviceProxy)typeof(SharedDeviceProxy).GetField("_deviceProxy", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(proxy)).Disconnect();
+			Assert.False(cameo.IsConnected);
+			cameo.Connect(Recorder, ProgId);
+			Assert.True(cameo.IsConnected);
+			Assert.Equal(0, proxy.RefCount);
 		}
 
 		[Fact]

@@ -104,6 +104,9 @@ namespace Ixdalin.VideoEngine.VSDKControls
             {
                 throw new Exception("Device is already connected.");
             }
+            // A device link that dropped still holds this controller's reference; it is released
+            // before the new connection replaces it.
+            Disconnect();
 
             Ixdalin.VideoSDK.Device.DeviceProxy proxy = null;
             const int maxRetries = 3;
@@ -121,8 +124,20 @@ namespace Ixdalin.VideoEngine.VSDKControls
             Exception exception = null;
             for (num = 0; num < maxRetries; num++)
             {
-                // Only the error from the last attempt is kept and reported.
+                // Only the error from the last attempt is kept and reported. The proxy of a failed
+                // attempt is closed before the next one replaces it.
                 exception = null;
+                if (proxy != null)
+                {
+                    try
+                    {
+                        proxy.Disconnect();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    proxy = null;
+                }
                 try
                 {
                      proxy = _deviceConnector.Connect(sConnectionString, sProgID);
@@ -203,6 +218,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
             {
                 throw new Exception("Device is already connected.");
             }
+            Disconnect();
 
             sConnectionString = VSDKCommon.ConvertConnectionString(sConnectionString);
 
@@ -241,6 +257,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
             {
                 throw new Exception("Device is already connected.");
             }
+            Disconnect();
 
             _deviceProxy = deviceProxy;
             _deviceProxy.AddRef();

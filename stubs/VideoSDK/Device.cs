@@ -152,8 +152,13 @@ namespace Ixdalin.VideoSDK.Device
 		public event _IDeviceProxyEvents_ConfigurationChangedEventHandler ConfigurationChanged;
 		public event _IDeviceProxyEvents_DeviceEventReceivedEventHandler DeviceEventReceived;
 
+		/// <summary>Proxies connected (successfully or not) and not disconnected since, for tests.</summary>
+		public static int Open { get { return s_iOpen; } }
+		private static int s_iOpen;
+
 		internal void Connect(string sUrl, string sProgID)
 		{
+			Interlocked.Increment(ref s_iOpen);
 			string sUser, sPassword;
 			DeviceDescription device = DeviceDescription.Find(sUrl, out sUser, out sPassword);
 			if (device == null)
@@ -246,6 +251,7 @@ namespace Ixdalin.VideoSDK.Device
 
 		public void Disconnect()
 		{
+			if (m_state != ConnectResultEnum.Terminated) Interlocked.Decrement(ref s_iOpen);
 			m_device = null;
 			m_mediaDatabase = null;
 			m_videoInputs = new VideoInputs();
