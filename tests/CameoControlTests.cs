@@ -229,6 +229,30 @@ namespace Ixdalin.Tests
 		}
 
 		[Fact]
+		public void ASecondLeaseOnTheCameraKeepsTheOriginalOsdForTheReset()
+		{
+			CameoControl first = Tile(), second = Tile();
+			const string sReadName = "command=0x0a7e&type=P_UNICODE&direction=READ&num=1", sReadStamping = "command=0x0084&type=T_OCTET&direction=READ";
+			first.ShowLive("Entrance");
+			second.ShowLive("Entrance");
+			CgiResult(first, "command=0x0a7e&type=P_UNICODE&direction=WRITE&num=1&payload=0x004E0000");
+			CgiResult(first, "command=0x0084&type=T_OCTET&direction=WRITE&payload=0");
+			first.SetSetting("leaseTimeOSDMessage", "true");
+			first.EnablePTZ(0, 0, -1, 30, "op1");
+			first.SendPTZ(3, 50, 0);
+			second.EnablePTZ(0, 0, -1, 60, "op2");
+			second.SendPTZ(3, 50, 0);
+			Assert.Equal("controlling [op1]", CgiResult(second, sReadName));
+
+			first.Disconnect();
+			second.Disconnect();
+			CameoControl other = Tile();
+			other.ShowLive("Entrance");
+			Assert.Equal("N", CgiResult(other, sReadName));
+			Assert.Equal("0", CgiResult(other, sReadStamping));
+		}
+
+		[Fact]
 		public void CgiCommandsWithoutAReplyOrWithABrokenOne()
 		{
 			CameoControl cameo = Tile();

@@ -814,8 +814,8 @@ namespace Ixdalin.VideoEngine.VSDKControls
         /// <summary>
         /// Shows or removes the "controlling" note on the camera image. Before anything is changed,
         /// the device's current stamping state and second name line are stored in the pool, so the
-        /// later reset writes back those stored values. A read failure while showing aborts without
-        /// changing the device.
+        /// later reset writes back those stored values; while this code's change is in place, a
+        /// renewed show keeps them. A read failure while showing aborts without changing the device.
         /// </summary>
         private static void DisplayPTZControllingInfo(IDeviceProxy deviceProxy, string sCameraKey, string sUser, bool bShow)
         {
@@ -843,7 +843,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
                     {
                         devOSDConfig = new DeviceOSDConfiguration(sDP_IPPort, bOSDCamName, false);
                     }
-                    else if (devOSDConfig.CameraNameOn == TristateBoolean.NotTested || (devOSDConfig.CameraNameOn == TristateBoolean.True != bOSDCamName))
+                    else if (!devOSDConfig.Changed && (devOSDConfig.CameraNameOn == TristateBoolean.NotTested || (devOSDConfig.CameraNameOn == TristateBoolean.True != bOSDCamName)))
                     {
                         devOSDConfig.CameraNameOn = bOSDCamName ? TristateBoolean.True : TristateBoolean.False;
                         CameraControllerPool.UpdateDeviceOSDConfiguration(devOSDConfig);
@@ -854,7 +854,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
                     {
                         camOSDConfig = new CameraOSDConfiguration(sCameraKey, sOSDCamName, false);
                     }
-                    else if (camOSDConfig.CameraName2 != sOSDCamName)
+                    else if (!camOSDConfig.Changed && camOSDConfig.CameraName2 != sOSDCamName)
                     {
                         camOSDConfig.CameraName2 = sOSDCamName;
                         CameraControllerPool.UpdateCameraOSDConfiguration(camOSDConfig);
