@@ -70,11 +70,15 @@ namespace Ixdalin.VideoEngine.VSDKControls
             }
 
             StreamReader streamReader = new StreamReader(stream);
-            string sCommunicationResult = streamReader.ReadToEnd();
-            stream.Close();
-            streamReader.Close();
-
-            return sCommunicationResult;
+            try
+            {
+                return streamReader.ReadToEnd();
+            }
+            finally
+            {
+                stream.Close();
+                streamReader.Close();
+            }
         }
 
         /// <summary>

@@ -193,7 +193,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
             var args = new ConnectEventArgs
                        {
                            ConnectResult = proxy.ConnectionState,
-                           ConnectResultString = VSDKCommon.GetConnectionStateString(proxy.ConnectionState, _subtype),
+                           ConnectResultString = VSDKCommon.GetConnectionStateString(proxy.ConnectionState, subType2),
                            ConnectionString = sConnectionString
                        };
             OnConnected(args);
@@ -404,8 +404,14 @@ namespace Ixdalin.VideoEngine.VSDKControls
             try
             {
                 var sw = new StreamWriter("c:\\S3K_Logging\\VideoEngine\\BaseController.log", true);
-                sw.WriteLine(string.Format("{0}:\t{1}", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss fff"), sText));
-                sw.Close();
+                try
+                {
+                    sw.WriteLine(string.Format("{0}:\t{1}", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss fff"), sText));
+                }
+                finally
+                {
+                    sw.Close();
+                }
             }
             catch (Exception){}
         }

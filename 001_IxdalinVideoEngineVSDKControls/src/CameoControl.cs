@@ -346,7 +346,7 @@ public class CameoControl : UserControl {
     public bool IsTimelineSynchronized { get { return _controller.IsTimelineSynchronized; } }
 
     /// <property/>
-    public String PlaybackTime { get { return _controller.PlaybackTime.ToString("dd.MM.yyyy HH:mm:ss"); } }
+    public String PlaybackTime { get { return _controller.PlaybackTime.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture); } }
 
     /// <property/>
     public bool FirstFrame { get { return _bFirstFrame; } }
@@ -640,7 +640,7 @@ public class CameoControl : UserControl {
         catch(System.Exception) {
             throw new ArgumentException("sDateTime must be a valid time in the format 'dd.MM.yyyy HH:mm:ss'.", "sDateTime");
         }
-        return _controller.GetPreviousArchiveMark(dateTime).ToString("dd.MM.yyyy HH:mm:ss");
+        return _controller.GetPreviousArchiveMark(dateTime).ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
     }
 
     /// <see cref="Ixdalin.VideoEngine.VSDKControls.CameoController.GetNextArchiveMark(DateTime)"/>
@@ -653,12 +653,12 @@ public class CameoControl : UserControl {
         catch(System.Exception) {
             throw new ArgumentException("sDateTime must be a valid time in the format 'dd.MM.yyyy HH:mm:ss'.", "sDateTime");
         }
-        return _controller.GetNextArchiveMark(dateTime).ToString("dd.MM.yyyy HH:mm:ss");
+        return _controller.GetNextArchiveMark(dateTime).ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
     }
 
     /// <see cref="Ixdalin.VideoEngine.VSDKControls.CameoController.GetRecordStart"/>
     public String GetRecordStart(int iRecord) {
-        return _controller.GetRecordStart(iRecord).ToString("dd.MM.yyyy HH:mm:ss");
+        return _controller.GetRecordStart(iRecord).ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
     }
 
     /// <see cref="Ixdalin.VideoEngine.VSDKControls.CameoController.Audio"/>

@@ -1137,10 +1137,15 @@ namespace Ixdalin.VideoEngine.VSDKControls
                 // The writer opens in append mode, and only IOException is swallowed. Other
                 // failures, such as missing access rights, propagate to the caller.
                 StreamWriter swLog = new StreamWriter(@"c:\S3K_Logging\VideoEngine\CameoController.log", true);
-                swLog.WriteLine(string.Format("{0}:\t{1}", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss fff"), sText));
-                // If WriteLine throws, Close is skipped and the file handle stays open until
-                // finalization.
-                swLog.Close();
+                try
+                {
+                    swLog.WriteLine(string.Format("{0}:\t{1}", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss fff"), sText));
+                }
+                finally
+                {
+                    // Closed also when WriteLine throws, so the file handle is not left open.
+                    swLog.Close();
+                }
             }
             catch (IOException)
             {
