@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Windows.Forms;
 using Ixdalin.Stubs;
 using Ixdalin.VideoEngine.VSDKControls;
@@ -62,17 +64,24 @@ namespace Ixdalin.Tests
 		}
 
 		/// <summary>The text the CGI result label shows for a command sent through the tile.</summary>
-		static string CgiResult(CameoControl cameo, string sQuery)
+		static string CgiResult(CameoControl cameo, string sQuery, string sHost = "127.0.0.1")
 		{
 			lock (typeof(CameoControlTests))
 			{
 				if (s_rcpDevice == null) s_rcpDevice = RcpDevice.Start(80);
 			}
 			Control label = cameo.Controls["lblCGI"];
-			cameo.SendCGICommand("http://127.0.0.1/rcp.xml?" + sQuery);
+			cameo.SendCGICommand("http://" + sHost + "/rcp.xml?" + sQuery);
 			string sSending = label.Text;
 			PumpUntil(() => label.Text != sSending);
 			return label.Text;
+		}
+
+		/// <summary>Runs the CGI timer's next tick now, as its interval would, if it is running.</summary>
+		static void TickCgiTimer(CameoControl cameo)
+		{
+			Timer timer = (Timer)typeof(CameoControl).GetField("timerCGI", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cameo);
+			if (timer.Enabled) typeof(Timer).GetMethod("OnTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(timer, new object[] { EventArgs.Empty });
 		}
 
 		static ArchiveResult CreateArchive(CameoControl cameo, string sCamera, string sSourceUrl)
@@ -113,8 +122,57 @@ namespace Ixdalin.Tests
 		public void ConnectToADeviceThatCannotBeReachedFails()
 		{
 			CameoControl cameo = Tile(false);
+			int iOpen = DeviceProxy.Open;
 			Assert.Equal("Cannot connect to the device.", Assert.ThrowsAny<Exception>(() => cameo.Connect("service:secret@127.0.0.77", ProgId)).Message);
 			Assert.False(cameo.IsConnected);
+			// each attempt's proxy is closed
+			Assert.Equal(iOpen, DeviceProxy.Open);
+		}
+
+		[Fact]
+		public void DisconnectWithoutAStreamReleasesTheDevice()
+		{
+			CameoControl cameo = Tile();
+			SharedDeviceProxy proxy = (SharedDeviceProxy)cameo.DeviceProxy;
+			cameo.Disconnect();
+			Assert.Equal(0, proxy.RefCount);
+		}
+
+		[Fact]
+		public void ATileWhosePageClosedReportsNoConnection()
+		{
+			CameoControl cameo = Tile();
+			cameo.ShowLive("Entrance");
+			_form.Close();
+			Assert.False(cameo.IsConnected);
+			Assert.Null(cameo.DeviceProxy);
+		}
+
+		[Fact]
+		public void ConnectAgainAfterTheLinkDroppedReleasesTheOldDevice()
+		{
+			CameoControl cameo = Tile();
+			cameo.ShowLive("Entrance");
+			SharedDeviceProxy proxy = (SharedDeviceProxy)cameo.DeviceProxy;
+			// the device ends the link
+			((DeviceProxy)typeof(SharedDeviceProxy).GetField("_deviceProxy", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(proxy)).Disconnect();
+			Assert.False(cameo.IsConnected);
+			cameo.Connect(Recorder, ProgId);
+			Assert.True(cameo.IsConnected);
+			Assert.Equal(0, proxy.RefCount);
+		}
+
+		[Fact]
+		public void ADisconnectBeforeConnectAsyncLeavesTheLaterConnection()
+		{
+			CameoControl cameo = Tile(false);
+			bool? bOk = null;
+			cameo.Connected += (ok, text, url) => bOk = ok;
+			cameo.Disconnect();
+			cameo.ConnectAsync(Recorder, ProgId);
+			PumpUntil(() => bOk != null);
+			Assert.True(bOk);
+			Assert.True(cameo.IsConnected);
 		}
 
 		[Fact]
@@ -168,6 +226,72 @@ namespace Ixdalin.Tests
 			other.ShowLive("Entrance");
 			Assert.Equal("N", CgiResult(other, sReadName));
 			Assert.Equal("CGI command failed: RCP_ERROR_INVALID_CMD", CgiResult(other, "command=0x0999&type=T_DWORD&direction=READ"));
+		}
+
+		[Fact]
+		public void ASecondLeaseOnTheCameraKeepsTheOriginalOsdForTheReset()
+		{
+			CameoControl first = Tile(), second = Tile();
+			const string sReadName = "command=0x0a7e&type=P_UNICODE&direction=READ&num=1", sReadStamping = "command=0x0084&type=T_OCTET&direction=READ";
+			first.ShowLive("Entrance");
+			second.ShowLive("Entrance");
+			CgiResult(first, "command=0x0a7e&type=P_UNICODE&direction=WRITE&num=1&payload=0x004E0000");
+			CgiResult(first, "command=0x0084&type=T_OCTET&direction=WRITE&payload=0");
+			first.SetSetting("leaseTimeOSDMessage", "true");
+			first.EnablePTZ(0, 0, -1, 30, "op1");
+			first.SendPTZ(3, 50, 0);
+			second.EnablePTZ(0, 0, -1, 60, "op2");
+			second.SendPTZ(3, 50, 0);
+			Assert.Equal("controlling [op1]", CgiResult(second, sReadName));
+
+			first.Disconnect();
+			second.Disconnect();
+			CameoControl other = Tile();
+			other.ShowLive("Entrance");
+			Assert.Equal("N", CgiResult(other, sReadName));
+			Assert.Equal("0", CgiResult(other, sReadStamping));
+		}
+
+		[Fact]
+		public void CgiCommandsWithoutAReplyOrWithABrokenOne()
+		{
+			CameoControl cameo = Tile();
+			cameo.ShowLive("Entrance");
+			Control label = cameo.Controls["lblCGI"];
+			// takes requests and never answers
+			TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+			silent.Start();
+			// answers with a body broken off after its first chunk
+			TcpListener broken = new TcpListener(IPAddress.Loopback, 0);
+			broken.Start();
+			broken.BeginAcceptTcpClient(ar =>
+			{
+				using (TcpClient client = broken.EndAcceptTcpClient(ar))
+				{
+					NetworkStream stream = client.GetStream();
+					stream.Read(new byte[4096], 0, 4096);
+					byte[] reply = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\n\r\n5\r\n<rcp>\r\n");
+					stream.Write(reply, 0, reply.Length);
+				}
+			}, null);
+			try
+			{
+				string sSilent = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/rcp.xml?command=0x0084&type=T_OCTET&direction=READ";
+				Assert.StartsWith("CGI command failed: ", CgiResult(cameo, "command=0x0084&type=T_OCTET&direction=READ", "127.0.0.1:" + ((IPEndPoint)broken.LocalEndpoint).Port));
+				cameo.SendCGICommand(sSilent);
+				TickCgiTimer(cameo);
+				Assert.True(label.Visible);
+				Assert.Equal("The CGI command timed out.", label.Text);
+
+				cameo.SendCGICommand(sSilent);
+				cameo.Disconnect();
+				TickCgiTimer(cameo);
+			}
+			finally
+			{
+				silent.Stop();
+				broken.Stop();
+			}
 		}
 
 		[Fact]
@@ -309,6 +433,7 @@ namespace Ixdalin.Tests
 		[InlineData("Camera 2 (lot)", "127.0.0.1", 2)]
 		[InlineData("Entrance", "nohost", -1)]
 		[InlineData("Track_9", null, -1)]
+		[InlineData("Camera 5", "127.0.0.1", -1)]
 		public void FindTrackMatchesTheCameraToATrack(string sCamera, string sSourceUrl, int iTrackId)
 		{
 			CameoControl cameo = Tile();

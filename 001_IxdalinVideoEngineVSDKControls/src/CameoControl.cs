@@ -346,7 +346,7 @@ public class CameoControl : UserControl {
     public bool IsTimelineSynchronized { get { return _controller.IsTimelineSynchronized; } }
 
     /// <property/>
-    public String PlaybackTime { get { return _controller.PlaybackTime.ToString("dd.MM.yyyy HH:mm:ss"); } }
+    public String PlaybackTime { get { return _controller.PlaybackTime.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture); } }
 
     /// <property/>
     public bool FirstFrame { get { return _bFirstFrame; } }
@@ -472,6 +472,8 @@ public class CameoControl : UserControl {
 
     /// <see cref="Ixdalin.VideoEngine.VSDKControls.CameoController.ConnectAsync(string, string)"/>
     public void ConnectAsync(String sUrl, String sProgID) {
+        // Only a Disconnect made while this connect is pending cancels it.
+        this.disconnectRequestedBeforeConnect = false;
         ((IBaseController)_controller).Connected += new ConnectEventHandler(_controller_Connected);
         // The Connected handler is added before the connect starts. It is one-shot and is removed
         // in _controller_Connected.
@@ -501,7 +503,11 @@ public class CameoControl : UserControl {
                 if(_controller!=null)  _controller.DeviceProxyObject.ArchiveCreationProgress -= new ProgressEventHandler(DeviceProxyObject_ArchiveCreationProgress);
                 _bArchiveCreationProgress = false;
             }
+            // A CGI command still awaiting its reply is dropped with the connection.
+            timerCGI.Stop();
+            lblCGI.Visible = false;
             if(_controller!=null) {
+                _controller.CGICompleted -= new CGICompletedEventHandler(_controller_CGICompleted);
                 _controller.Disconnect();
                 
                 // remove event subsriptions from the controller to release 
@@ -634,7 +640,7 @@ public class CameoControl : UserControl {
         catch(System.Exception) {
             throw new ArgumentException("sDateTime must be a valid time in the format 'dd.MM.yyyy HH:mm:ss'.", "sDateTime");
         }
-        return _controller.GetPreviousArchiveMark(dateTime).ToString("dd.MM.yyyy HH:mm:ss");
+        return _controller.GetPreviousArchiveMark(dateTime).ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
     }
 
     /// <see cref="Ixdalin.VideoEngine.VSDKControls.CameoController.GetNextArchiveMark(DateTime)"/>
@@ -647,12 +653,12 @@ public class CameoControl : UserControl {
         catch(System.Exception) {
             throw new ArgumentException("sDateTime must be a valid time in the format 'dd.MM.yyyy HH:mm:ss'.", "sDateTime");
         }
-        return _controller.GetNextArchiveMark(dateTime).ToString("dd.MM.yyyy HH:mm:ss");
+        return _controller.GetNextArchiveMark(dateTime).ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
     }
 
     /// <see cref="Ixdalin.VideoEngine.VSDKControls.CameoController.GetRecordStart"/>
     public String GetRecordStart(int iRecord) {
-        return _controller.GetRecordStart(iRecord).ToString("dd.MM.yyyy HH:mm:ss");
+        return _controller.GetRecordStart(iRecord).ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
     }
 
     /// <see cref="Ixdalin.VideoEngine.VSDKControls.CameoController.Audio"/>
@@ -811,6 +817,9 @@ public class CameoControl : UserControl {
         lblCGI.Visible = true;
         // Refresh paints the label immediately, before SendCGICommand runs on this same thread.
         lblCGI.Refresh();
+        // The display of an earlier result left the timer at 10 s; each command waits 30 s for
+        // its reply.
+        timerCGI.Interval = 30000;
         timerCGI.Start();
         _controller.CGICompleted += new CGICompletedEventHandler(_controller_CGICompleted);
         _controller.SendCGICommand(sUrl);
