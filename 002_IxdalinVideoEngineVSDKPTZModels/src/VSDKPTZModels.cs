@@ -94,7 +94,7 @@ namespace Ixdalin.VideoEngine.VSDKPTZModels
 		/// </summary>
 		public static bool ImplementedInVersion(ModelName modelName, int iVideoSDKVersion)
 		{
-			return GetAttr(modelName).VSDKVersion <= (int)iVideoSDKVersion;
+			return GetAttr(modelName).VSDKVersion <= iVideoSDKVersion;
 		}
 
 		static ModelNameAttr GetAttr(ModelName modelName)
@@ -128,7 +128,7 @@ namespace Ixdalin.VideoEngine.VSDKPTZModels
         {
             // Key 0 is always added with the Unknown display name, whatever the version limit, so
             // the list is never empty.
-            Add((int)0, "");
+            Add(0, "");
 
             // Enum values are treated as the contiguous range 0..Length-1; a gap or an
             // out-of-range value would make the cast yield an unnamed value. Current values 0..16
@@ -138,10 +138,9 @@ namespace Ixdalin.VideoEngine.VSDKPTZModels
                 ModelName modelName = (ModelName) iCount;
                 if (VSDKPTZModels.ImplementedInVersion(modelName, iMaxVSDKVersion))
                 {
-                    string str = VSDKPTZModels.GetRealModelName(modelName);
                     // SortedList rejects duplicate keys, so calling Initialize twice on the same
                     // instance throws.
-                    Add((int)modelName, str);
+                    Add((int)modelName, VSDKPTZModels.GetRealModelName(modelName));
                 }
             }
         }
