@@ -524,16 +524,16 @@ namespace Ixdalin.VideoEngine.Process
     [SecuritySafeCritical]
     private void DoBringToFront()
     {
-      IntPtr sWindowHandle = Win32.GetForegroundWindow();
-      IntPtr sWindowThreadId = Win32.GetWindowThreadProcessId(sWindowHandle, IntPtr.Zero);
+      IntPtr foregroundWindowHandle = Win32.GetForegroundWindow();
+      IntPtr foregroundThreadId = Win32.GetWindowThreadProcessId(foregroundWindowHandle, IntPtr.Zero);
 
       IntPtr currentThreadId = Win32.GetCurrentThreadId();
 
       // Joining input with the foreground window's thread lets this window come to the front. The
       // threads are detached right after.
-      Win32.AttachThreadInput(sWindowThreadId, currentThreadId, true);
+      Win32.AttachThreadInput(foregroundThreadId, currentThreadId, true);
       BringToFront();
-      Win32.AttachThreadInput(sWindowThreadId, currentThreadId, false);
+      Win32.AttachThreadInput(foregroundThreadId, currentThreadId, false);
     }
 
     /// <summary>
