@@ -17,8 +17,8 @@ namespace Ixdalin.VideoEngine.VSDKControls
 {
     internal partial class DecoderController : BaseController
     {
-        private const ConnectResultEnum ConnectionStateConnected = (ConnectResultEnum)7;
-        private const ConnectResultEnum ConnectionStateDisconnected = (ConnectResultEnum)8;
+        private const ConnectResultEnum ConnectionStateConnected = ConnectResultEnum.Connected;
+        private const ConnectResultEnum ConnectionStateDisconnected = ConnectResultEnum.Terminated;
 
         Live.VideoOutputClass _output;
 
