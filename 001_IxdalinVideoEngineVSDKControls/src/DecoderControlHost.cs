@@ -219,13 +219,13 @@ namespace Ixdalin.VideoEngine.VSDKControls
             set { _controller.CameraConfigurationUrl = value; }
         }
 
-        private const int MODEL_INVALID = 2;
+        private const int DEFAULT_PTZ_MODEL = (int)ModelName.Ixdalin_AutoDome;
         //@prop [read-only] DefaultPTZModel 
         //@descr The default PTZ model id
         public int DefaultPTZModel
         {
-            // Always returns the MODEL_INVALID constant, whatever device or cameo is connected.
-            get { return MODEL_INVALID; }
+            // Always returns the DEFAULT_PTZ_MODEL constant, whatever device or cameo is connected.
+            get { return DEFAULT_PTZ_MODEL; }
         }
 
         #endregion // public interfaces
