@@ -46,25 +46,25 @@ namespace Ixdalin.VideoEngine.VSDKControls
                 return;
             }
 
-            string[] in1 = sUniqueNumbers.Split(new char[] { ',' });
-            string[] in2;
+            string[] entries = sUniqueNumbers.Split(new char[] { ',' });
+            string[] parts;
 
-            foreach (string str in in1)
+            foreach (string str in entries)
             {
                 // Both parts are trimmed, so "cam1 -- 5" stores cam1 mapped to 5; an entry with a
                 // second "--" gives three parts and is dropped.
-                in2 = str.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries);
-                if (in2.Length == 2)
+                parts = str.Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries);
+                if (parts.Length == 2)
                 {
-                    in2[0] = in2[0].Trim();
-                    in2[1] = in2[1].Trim();
+                    parts[0] = parts[0].Trim();
+                    parts[1] = parts[1].Trim();
 
-                    if (!_cameraUniqueNumbers.ContainsKey(in2[0]))
+                    if (!_cameraUniqueNumbers.ContainsKey(parts[0]))
                     {
                         try
                         {
-                            _cameraUniqueNumbers.Add(in2[0], Convert.ToInt32(in2[1]));
-                            OnChanged(new UniqueNumberEventArgs(in2[0], _cameraUniqueNumbers[in2[0]]));
+                            _cameraUniqueNumbers.Add(parts[0], Convert.ToInt32(parts[1]));
+                            OnChanged(new UniqueNumberEventArgs(parts[0], _cameraUniqueNumbers[parts[0]]));
                         }
                         catch (Exception)
                         {
