@@ -18,12 +18,12 @@ namespace Ixdalin.VideoEngine.VSDKControls
             }
             // LayoutID packs four nibbles: rows (bits 0-3), thumbnails (4-7), orientation (8-11),
             // extra columns (12-15).
-            int _iThumbnails = (layout.LayoutID >> 4) & 0x0f;
+            int iThumbnails = (layout.LayoutID >> 4) & 0x0f;
 
             this.LayoutID = layout.LayoutID;
             this.Description = layout.Description;
             this.Rows = layout.LayoutID & 0x0f;     // Low nibble.
-            this.Thumbnails = _iThumbnails;
+            this.Thumbnails = iThumbnails;
             try
             {
                 this.Orientation = (ThumbnailsOrientation)((layout.LayoutID >> 8) & 0x0f);
@@ -56,8 +56,8 @@ namespace Ixdalin.VideoEngine.VSDKControls
             {
                 case ThumbnailsOrientation.BottomRight:
                     // Uses the raw nibble value, not the adjusted Thumbnails count.
-                    RowsTotal = (_iThumbnails + 1) / 2;   // needed for GUI but not for VSDK, must always be equal or larger than Rows
-                    ColumnsTotal = (_iThumbnails + 1) / 2 + ExtraColumns;   // needed by GUI but not for VSDK, must always be equal or larger than Columns
+                    RowsTotal = (iThumbnails + 1) / 2;   // needed for GUI but not for VSDK, must always be equal or larger than Rows
+                    ColumnsTotal = (iThumbnails + 1) / 2 + ExtraColumns;   // needed by GUI but not for VSDK, must always be equal or larger than Columns
                     break;
                 default: // 0 - top left
                     RowsTotal = Rows;   // needed for GUI but not for VSDK
