@@ -19,7 +19,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
 		/// </summary>
 		internal DragDropEncoder(XmlElement xml)
 		{
-			_sConnectionString = DecoderDragDropObject.GetXmlAttribute(xml, "EncoderConnectionString", (String)null);
+			_sConnectionString = DecoderDragDropObject.GetXmlAttribute(xml, "EncoderConnectionString", null);
 			if (_sConnectionString == null)
 				throw new ArgumentException("The connection string is missing");
 
