@@ -38,7 +38,7 @@ namespace ClientDeploy
             if (GetProductIsInstalledFromRegistry("Access Engine"))
             {
                 string sclassId = "./Packages/DlgMgrAX-IE.cab";
-                string sclassVersion = (string)GetCabVersionFromRegistry();
+                string sclassVersion = GetCabVersionFromRegistry();
                 string fileVersion = "";
                 if (sclassVersion.Length != 0) {
                     sclassVersion = sclassVersion.Replace('.', ',');
