@@ -37,18 +37,18 @@ namespace ClientDeploy
         {
             if (GetProductIsInstalledFromRegistry("Access Engine"))
             {
-                string sclassId = "./Packages/DlgMgrAX-IE.cab";
+                string sCodebase = "./Packages/DlgMgrAX-IE.cab";
                 string sclassVersion = GetCabVersionFromRegistry();
                 string fileVersion = "";
                 if (sclassVersion.Length != 0) {
                     sclassVersion = sclassVersion.Replace('.', ',');
                     fileVersion = "#version=" + sclassVersion;
                 }
-                sclassId = sclassId + fileVersion;
+                sCodebase = sCodebase + fileVersion;
 
                 string sHTML = @"<OBJECT  WIDTH=1 HEIGHT=1 
 											classid='CLSID:BBAE9915-DBAC-4403-8274-74E4DA6BE69D'
-											codebase='" + sclassId + @"' >
+											codebase='" + sCodebase + @"' >
 										    <param name='NoInitialize' value='-1'>
 										  </OBJECT>";
 

@@ -36,7 +36,7 @@ namespace ClientDeploy
 
         protected string GetLoaderCodebase()
         {
-            string sclassId = "Packages/loader.cab";
+            string sCodebase = "Packages/loader.cab";
             string sclassVersion = GetProductVersionFromRegistry();
             string fileVersion = "";
             if (sclassVersion.Length != 0)
@@ -44,9 +44,9 @@ namespace ClientDeploy
                 sclassVersion = sclassVersion.Replace('.', ',');
                 fileVersion = "#version=" + sclassVersion;
             }
-            sclassId = sclassId + fileVersion;
+            sCodebase = sCodebase + fileVersion;
 
-            return sclassId;
+            return sCodebase;
         }
 
 
