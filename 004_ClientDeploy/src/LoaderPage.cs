@@ -106,10 +106,10 @@ namespace ClientDeploy
                 if (m.Success)
                 {
                     string szTrident = m.Groups[0].Value;
-                    int nCategoryDiv = szTrident.IndexOf('.');
+                    int nDotIndex = szTrident.IndexOf('.');
                     // Skips the 8 characters of "Trident/" and reads the digits before the dot, so
                     // "Trident/7.0" gives 7. The shown version adds 4, so 7 is displayed as 11.
-                    nIEMajorVersion = Convert.ToInt32(szTrident.Substring(8, nCategoryDiv - 8));
+                    nIEMajorVersion = Convert.ToInt32(szTrident.Substring(8, nDotIndex - 8));
                     nDisplayVersion = nIEMajorVersion + 4;
                 }
 
