@@ -262,14 +262,14 @@ namespace ClientDeploy
         /// </summary>
         private static bool GetFeatureStatusFromRegistry(string pRegPath, string pRegKey, bool pDefaultRegStatus)
         {
-            bool logStatus = pDefaultRegStatus;
+            bool featureStatus = pDefaultRegStatus;
             RegistryKey rk;
             try
             {
                 using (rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(pRegPath, false))
                 {
-                    string tmpInt = (string)rk.GetValue(pRegKey, pDefaultRegStatus.ToString());
-                    Boolean.TryParse(tmpInt, out logStatus);
+                    string sValue = (string)rk.GetValue(pRegKey, pDefaultRegStatus.ToString());
+                    Boolean.TryParse(sValue, out featureStatus);
                 }
             }
             catch
@@ -277,7 +277,7 @@ namespace ClientDeploy
                 return pDefaultRegStatus;
             }
 
-            return logStatus;
+            return featureStatus;
         }
 
         /// <summary>
