@@ -107,11 +107,11 @@ namespace ClientDeploy
             string message = LocRM.GetString("Component_Update") + "<" + filename + "> ...";
             setInfoBox(message);
 
-            string fileVersion = "./Packages/Video_Engine/" + filename;
+            string codebase = "./Packages/Video_Engine/" + filename;
             if (cabVersion != null) {
-                fileVersion = fileVersion + "#Version=" + cabVersion;
+                codebase = codebase + "#Version=" + cabVersion;
             }
-            string s = "<OBJECT classid=\"CLSID:" + classId + "\" codebase=\"" + fileVersion + "\" style=\"width: 0px; height: 0px; border: 0px; background-color: transparent;\"></OBJECT><br>";
+            string s = "<OBJECT classid=\"CLSID:" + classId + "\" codebase=\"" + codebase + "\" style=\"width: 0px; height: 0px; border: 0px; background-color: transparent;\"></OBJECT><br>";
             Response.Write(s);
         }
 
