@@ -84,7 +84,7 @@ namespace LORMELIA
                 // Values 0 to 3 choose a stream type below. Any other value keeps the MSE default.
                 int introStreamType = Convert.ToInt32(deviceConfig.introStreamType);
 
-                DefaultStreamType defaultStreamType = defaultStreamType = DefaultStreamType.eStreamTargetMSE;
+                DefaultStreamType defaultStreamType = DefaultStreamType.eStreamTargetMSE;
                 switch (introStreamType)
                 {
                     case 0:
