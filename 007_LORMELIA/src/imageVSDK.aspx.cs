@@ -73,10 +73,10 @@ namespace LORMELIA
 
                 if (deviceConfig.typeId == VirtualMatrixType.SSC)
                 {
-                    string[] strArray = deviceConfig.videoUrl.Split(new char[] { '/' });
-                    if ((strArray != null) && (strArray.Length > 2))
+                    string[] urlParts = deviceConfig.videoUrl.Split(new char[] { '/' });
+                    if ((urlParts != null) && (urlParts.Length > 2))
                     {
-                        this.lblDeviceIP.Text = strArray[2];
+                        this.lblDeviceIP.Text = urlParts[2];
                         this.lblDeviceIP.Visible = true;
                     }
                 }
@@ -111,7 +111,7 @@ namespace LORMELIA
                     this.btnToggleStream.Disabled = true;
 
                 VideoDetail detail = new VideoDetail();
-                TrackingInfoMetadataTokenVisibility item = new TrackingInfoMetadataTokenVisibility();
+                TrackingInfoMetadataTokenVisibility tokenVisibility = new TrackingInfoMetadataTokenVisibility();
                 OsdItem osdItem = new OsdItem();
                 CameoProperties properties = new CameoProperties();
 
@@ -134,7 +134,7 @@ namespace LORMELIA
                 properties.StreamQualityLevel = deviceConfig.requestedStreamQuality;
                 properties.DefaultStreamType = defaultStreamType;
                 properties.RecordingDetail = detail;
-                properties.MetadataTokenVisibility = item;
+                properties.MetadataTokenVisibility = tokenVisibility;
                 properties.OsdTextItems = osdItem;
 
                 // When metadata is disabled, Metadata_id_list keeps its default.
