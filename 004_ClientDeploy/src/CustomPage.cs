@@ -37,18 +37,18 @@ namespace ClientDeploy
         {
             if (GetProductIsInstalledFromRegistry("Access Engine"))
             {
-                string sclassId = "./Packages/DlgMgrAX-IE.cab";
-                string sclassVersion = (string)GetCabVersionFromRegistry();
+                string sCodebase = "./Packages/DlgMgrAX-IE.cab";
+                string sclassVersion = GetCabVersionFromRegistry();
                 string fileVersion = "";
                 if (sclassVersion.Length != 0) {
                     sclassVersion = sclassVersion.Replace('.', ',');
                     fileVersion = "#version=" + sclassVersion;
                 }
-                sclassId = sclassId + fileVersion;
+                sCodebase = sCodebase + fileVersion;
 
                 string sHTML = @"<OBJECT  WIDTH=1 HEIGHT=1 
 											classid='CLSID:BBAE9915-DBAC-4403-8274-74E4DA6BE69D'
-											codebase='" + sclassId + @"' >
+											codebase='" + sCodebase + @"' >
 										    <param name='NoInitialize' value='-1'>
 										  </OBJECT>";
 
@@ -107,11 +107,11 @@ namespace ClientDeploy
             string message = LocRM.GetString("Component_Update") + "<" + filename + "> ...";
             setInfoBox(message);
 
-            string fileVersion = "./Packages/Video_Engine/" + filename;
+            string codebase = "./Packages/Video_Engine/" + filename;
             if (cabVersion != null) {
-                fileVersion = fileVersion + "#Version=" + cabVersion;
+                codebase = codebase + "#Version=" + cabVersion;
             }
-            string s = "<OBJECT classid=\"CLSID:" + classId + "\" codebase=\"" + fileVersion + "\" style=\"width: 0px; height: 0px; border: 0px; background-color: transparent;\"></OBJECT><br>";
+            string s = "<OBJECT classid=\"CLSID:" + classId + "\" codebase=\"" + codebase + "\" style=\"width: 0px; height: 0px; border: 0px; background-color: transparent;\"></OBJECT><br>";
             Response.Write(s);
         }
 

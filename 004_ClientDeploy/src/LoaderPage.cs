@@ -36,7 +36,7 @@ namespace ClientDeploy
 
         protected string GetLoaderCodebase()
         {
-            string sclassId = "Packages/loader.cab";
+            string sCodebase = "Packages/loader.cab";
             string sclassVersion = GetProductVersionFromRegistry();
             string fileVersion = "";
             if (sclassVersion.Length != 0)
@@ -44,9 +44,9 @@ namespace ClientDeploy
                 sclassVersion = sclassVersion.Replace('.', ',');
                 fileVersion = "#version=" + sclassVersion;
             }
-            sclassId = sclassId + fileVersion;
+            sCodebase = sCodebase + fileVersion;
 
-            return sclassId;
+            return sCodebase;
         }
 
 
@@ -106,10 +106,10 @@ namespace ClientDeploy
                 if (m.Success)
                 {
                     string szTrident = m.Groups[0].Value;
-                    int nCategoryDiv = szTrident.IndexOf('.');
+                    int nDotIndex = szTrident.IndexOf('.');
                     // Skips the 8 characters of "Trident/" and reads the digits before the dot, so
                     // "Trident/7.0" gives 7. The shown version adds 4, so 7 is displayed as 11.
-                    nIEMajorVersion = Convert.ToInt32(szTrident.Substring(8, nCategoryDiv - 8));
+                    nIEMajorVersion = Convert.ToInt32(szTrident.Substring(8, nDotIndex - 8));
                     nDisplayVersion = nIEMajorVersion + 4;
                 }
 
@@ -262,14 +262,14 @@ namespace ClientDeploy
         /// </summary>
         private static bool GetFeatureStatusFromRegistry(string pRegPath, string pRegKey, bool pDefaultRegStatus)
         {
-            bool logStatus = pDefaultRegStatus;
+            bool featureStatus = pDefaultRegStatus;
             RegistryKey rk;
             try
             {
                 using (rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(pRegPath, false))
                 {
-                    string tmpInt = (string)rk.GetValue(pRegKey, pDefaultRegStatus.ToString());
-                    Boolean.TryParse(tmpInt, out logStatus);
+                    string sValue = (string)rk.GetValue(pRegKey, pDefaultRegStatus.ToString());
+                    Boolean.TryParse(sValue, out featureStatus);
                 }
             }
             catch
@@ -277,7 +277,7 @@ namespace ClientDeploy
                 return pDefaultRegStatus;
             }
 
-            return logStatus;
+            return featureStatus;
         }
 
         /// <summary>
