@@ -516,7 +516,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
 				{
     				for ( int i = 0; i < alTracks.Count; i++ )
     				{
-                        TrackInfo t = (TrackInfo)alTracks[i];
+                        TrackInfo t = alTracks[i];
                         if (t.TrackID == iTrackID)
                         {
                             this._track = t;
@@ -540,7 +540,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
             {
                 for (int i = 0; i < alTracks.Count; i++)
 			    {
-                    TrackInfo t = (TrackInfo)alTracks[i];
+                    TrackInfo t = alTracks[i];
                     // A track passes the filter if its URL ends with the given source URL or its
                     // name contains it. No match at all ends the search.
                     if ((t.SourceURL != null) && t.SourceURL.EndsWith(this._sArchiveSourceUrl))
@@ -567,7 +567,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
                 // Code review - use only action of possible camera
                 for (int i = 0; i < alTracksFiltered.Count; i++)
 			    {
-                    TrackInfo track = (TrackInfo)alTracksFiltered[i];
+                    TrackInfo track = alTracksFiltered[i];
                     // Per the BVIP note above, the low 16 bits hold the camera number and bit
                     // 0x20000 marks mounted storage. Only tracks without that bit are taken here.
                     int iCameraFromTrackId = track.TrackID & 0xFFFF;
@@ -584,7 +584,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
             // lookup track name that matches input name
             for (int i = 0; i < alTracksFiltered.Count; i++)
 			{
-                TrackInfo track = (TrackInfo)alTracksFiltered[i];
+                TrackInfo track = alTracksFiltered[i];
                 if (track.Name != null)
                 {
                     // Exact match, ignoring case. '_' in the input may stand for '.' in the track
@@ -606,7 +606,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
                 int iSourceIdAdd = 0;
                 for (int i = 0; i < alTracksFiltered.Count; i++)
                 {
-                    TrackInfo track = (TrackInfo)alTracksFiltered[i];
+                    TrackInfo track = alTracksFiltered[i];
                     // If any track has SourceID 0, source ids are taken as zero-based. Camera 1
                     // then matches SourceID 0.
                     if (track.SourceID == 0)
@@ -619,7 +619,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
                 TrackInfo tiTemp = new TrackInfo();
                 for (int i = 0; i < alTracksFiltered.Count; i++)
                 {
-                    TrackInfo track = (TrackInfo)alTracksFiltered[i];
+                    TrackInfo track = alTracksFiltered[i];
                     if (iCamera == (track.SourceID + iSourceIdAdd))
                     {
                         // When several tracks share the source, the one with the lowest TrackID
@@ -641,7 +641,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
             // lookup track name that ends with input name
             for (int i = 0; i < alTracksFiltered.Count; i++)
 			{
-                TrackInfo track = (TrackInfo)alTracksFiltered[i];
+                TrackInfo track = alTracksFiltered[i];
                 if (track.Name != null)
                 {
                     // The name must end with the input, or contain it followed by a space or '/',
@@ -660,7 +660,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
             // lookup track name that ends with input name (with replace _ by .)
             for (int i = 0; i < alTracksFiltered.Count; i++)
 			{
-                TrackInfo track = (TrackInfo)alTracksFiltered[i];
+                TrackInfo track = alTracksFiltered[i];
                 if (track.Name != null)
                 {
                     if (track.Name.ToLower().EndsWith(this.InOutName.Replace('_', '.').ToLower()) || 
@@ -678,7 +678,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
             {
                 for (int i = 0; i < alTracksFiltered.Count; i++)
                 {
-                    TrackInfo track = (TrackInfo)alTracksFiltered[i];
+                    TrackInfo track = alTracksFiltered[i];
                     if (track.Name != null)
                     {
                         // The trailing " " + number check, and the "camera N " check, keep camera
@@ -699,7 +699,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
             if (iCamera > 0 && iCamera <= alTracks.Count &&
                 alTracks.Count == this.DeviceProxyObject.VideoInputs.Count)
             {
-                this._track = (TrackInfo)alTracks[iCamera - 1];
+                this._track = alTracks[iCamera - 1];
                 this.InOutIndex = iCamera;
                 return true;
             }
@@ -719,7 +719,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
 			iCount = 0;
             for (i = 0; i < alTracks.Count; i++)
 			{
-				TrackInfo t = (TrackInfo)alTracks[i];
+				TrackInfo t = alTracks[i];
 				if ( t.TrackID == iTrackID )
 				{
 					iCount = i + 1;
@@ -1045,7 +1045,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
 
 				for ( int i = 0; i < alTracks.Count; i++ )
 				{
-					TrackInfo track = (TrackInfo)alTracks[i];
+					TrackInfo track = alTracks[i];
 
 					// have to replace # by something else, because the formatted entries are separated by # chars
 					string sCorrectedTrackName = ( track.Name == null ) ? "<no name>" : track.Name.Replace( '#', ' ' );
