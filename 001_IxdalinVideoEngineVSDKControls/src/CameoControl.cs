@@ -883,7 +883,7 @@ public class CameoControl : UserControl {
         if(this.DesignMode) return;
         // Key values 37 to 40 are the Windows virtual keys Left, Up, Right and Down. Their key-up
         // is forwarded to the host as a key-down.
-        if(e.KeyValue>=37 && e.KeyValue<=40) OnComPreviewKeyDown(new PreviewKeyDownEventArgs(e.KeyData));
+        if(e.KeyCode>=Keys.Left && e.KeyCode<=Keys.Down) OnComPreviewKeyDown(new PreviewKeyDownEventArgs(e.KeyData));
     }
 
     private void cameo_VideoStatus(object sender, _ICameoEvents_VideoStatusEvent e) {

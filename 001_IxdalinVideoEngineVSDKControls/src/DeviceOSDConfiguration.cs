@@ -21,8 +21,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
 
         internal DeviceOSDConfiguration(string sIP, bool bCameraNameOn, bool bChanged) : this(sIP)
         {
-            // Relies on the TristateBoolean values 0 and 1 meaning false and true.
-            _bCameraNameOn = (TristateBoolean)(bCameraNameOn ? 1 : 0);
+            _bCameraNameOn = bCameraNameOn ? TristateBoolean.True : TristateBoolean.False;
             _bChanged = bChanged;
         }
 

@@ -797,7 +797,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
             {
                 // For this COM error code the stream that already exists on the input is reused
                 // instead of creating a new one.
-                if (eCOM.ErrorCode == -2147467259) //More than one alarm port contact the same Alarm Input 
+                if ((uint)eCOM.ErrorCode == VSDKCommon.E_FAIL) //More than one alarm port contact the same Alarm Input 
                 
                 {
                     bAlarmPortAlreadyUsed = true;
