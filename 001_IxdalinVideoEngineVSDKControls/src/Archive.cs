@@ -30,8 +30,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
                 // Returns a shallow copy, so the list itself can be changed freely but the Record
                 // objects are shared. A track without records added throws NullReferenceException
                 // here.
-                ArrayList records = (ArrayList)((ArrayList)_records[iTrackID]).Clone();
-				return records;
+				return (ArrayList)((ArrayList)_records[iTrackID]).Clone();
 			}
 		}
 

@@ -320,8 +320,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
 		protected override DataStream GetVideoStreamRecording( MediaSession ms )
 		{
 			// create data stream
-            DataStream vs = ms.GetVideoStream();
-			return vs;
+			return ms.GetVideoStream();
 		}
 
 		#endregion

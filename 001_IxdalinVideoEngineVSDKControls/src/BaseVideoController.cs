@@ -874,8 +874,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
 
         private string GetRecordingStoppedString(RecordingStoppedEnum reason)
         {
-            RecordingStoppedEnum eReason = reason;
-            switch (eReason)
+            switch (reason)
             {
                 case RecordingStoppedEnum.STOPPEDREASON_CLIENT_DISCONNECTED_DEVICE:
                     return Properties.Resources.resRecordingStoppedClientDisconnectedDevice;

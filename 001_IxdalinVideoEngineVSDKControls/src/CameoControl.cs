@@ -312,27 +312,21 @@ public class CameoControl : UserControl {
     /// <property/>
     public StringComArray Streams {
         get {
-            StringCollection sc = _controller.StreamsFormatted;
-            StringComArray sca = new StringComArray(sc);
-            return sca;
+            return new StringComArray(_controller.StreamsFormatted);
         }
     }
 
     /// <property/>
     public StringComArray Records {
         get {
-            StringCollection sc = _controller.RecordsFormatted;
-            StringComArray sca = new StringComArray(sc);
-            return sca;
+            return new StringComArray(_controller.RecordsFormatted);
         }
     }
 
     /// <property/>
     public StringComArray Tracks {
         get {
-            StringCollection sc = _controller.TracksFormatted;
-            StringComArray sca = new StringComArray(sc);
-            return sca;
+            return new StringComArray(_controller.TracksFormatted);
         }
     }
 

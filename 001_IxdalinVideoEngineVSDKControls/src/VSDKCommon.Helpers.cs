@@ -154,8 +154,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
                 sURITemp = sIPAddr; // domain name
             }
 
-            string sConnection = String.Format("{0}{1}{2}{3}", sURIScheme, sURIUserInfo, sURITemp, sURIPort);
-            return sConnection;
+            return String.Format("{0}{1}{2}{3}", sURIScheme, sURIUserInfo, sURITemp, sURIPort);
         }
 
         internal static string GetIPFromConnectionString(string sConnectionString, bool bPort)
@@ -731,8 +730,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
 
         internal static DateTime GetLocalDateTime(Time64 time64)
         {
-            DateTime dt = time64.UTC.ToLocalTime();
-            return dt;
+            return time64.UTC.ToLocalTime();
         }
 
         internal static TimeInterval64 GetTimeInterval64(DateTime dtStart, DateTime dtEnd)

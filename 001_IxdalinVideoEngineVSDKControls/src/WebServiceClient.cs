@@ -159,8 +159,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
 			sr.Close();
 			response.Close();
 
-			String sTemp = responseData.ToString().Trim();
-			return sTemp;
+			return responseData.ToString().Trim();
 
 		}/// UploadFile
 
