@@ -110,7 +110,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
 
             Ixdalin.VideoSDK.Device.DeviceProxy proxy = null;
             const int maxRetries = 3;
-            int num;
+            int attempt;
 
             sConnectionString = VSDKCommon.ConvertConnectionString(sConnectionString);
 
@@ -122,7 +122,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
 
             bool connected = false;
             Exception exception = null;
-            for (num = 0; num < maxRetries; num++)
+            for (attempt = 0; attempt < maxRetries; attempt++)
             {
                 // Only the error from the last attempt is kept and reported. The proxy of a failed
                 // attempt is closed before the next one replaces it.
@@ -184,8 +184,8 @@ namespace Ixdalin.VideoEngine.VSDKControls
                 throw new VideoSDKException(exception.Message);
             }
                         
-            var subType2 = VSDKCommon.GetSubType(sProgID);
-            _deviceProxy = new SharedDeviceProxy(proxy, subType2, sConnectionString);
+            var deviceSubType = VSDKCommon.GetSubType(sProgID);
+            _deviceProxy = new SharedDeviceProxy(proxy, deviceSubType, sConnectionString);
             // This controller's own reference; it is released in Disconnect.
             _deviceProxy.AddRef();
             _bConnected = true;
@@ -193,7 +193,7 @@ namespace Ixdalin.VideoEngine.VSDKControls
             var args = new ConnectEventArgs
                        {
                            ConnectResult = proxy.ConnectionState,
-                           ConnectResultString = VSDKCommon.GetConnectionStateString(proxy.ConnectionState, subType2),
+                           ConnectResultString = VSDKCommon.GetConnectionStateString(proxy.ConnectionState, deviceSubType),
                            ConnectionString = sConnectionString
                        };
             OnConnected(args);
