@@ -822,12 +822,10 @@ namespace Ixdalin.VideoEngine.VSDKControls
             if (index != -1)
             {
                 Record r = (Record)_records[index];
-                DateTime a = r.End;
-                DateTime b = Result.StartTime.UTC;
                 // Results that continue exactly where the latest record of the track ends are
                 // merged into it, e.g. 10:00-10:05 followed by 10:05-10:10 becomes one record
                 // 10:00-10:10; any gap or overlap starts a new record.
-                if (a == b)
+                if (r.End == Result.StartTime.UTC)
                 {
                     // combine records
                     r.End = Result.EndTime.UTC;
@@ -1091,10 +1089,10 @@ namespace Ixdalin.VideoEngine.VSDKControls
         {
             // Copies the delegate to a local so a handler removed on another thread between the
             // null check and the call cannot cause a null invocation.
-            ProgressEventHandler pressEvent = ArchiveCreationProgress;
-            if (pressEvent != null)
+            ProgressEventHandler progressEvent = ArchiveCreationProgress;
+            if (progressEvent != null)
             {
-                pressEvent(this, e);
+                progressEvent(this, e);
             }
         }
 
