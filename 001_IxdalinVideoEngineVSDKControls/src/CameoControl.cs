@@ -312,27 +312,21 @@ public class CameoControl : UserControl {
     /// <property/>
     public StringComArray Streams {
         get {
-            StringCollection sc = _controller.StreamsFormatted;
-            StringComArray sca = new StringComArray(sc);
-            return sca;
+            return new StringComArray(_controller.StreamsFormatted);
         }
     }
 
     /// <property/>
     public StringComArray Records {
         get {
-            StringCollection sc = _controller.RecordsFormatted;
-            StringComArray sca = new StringComArray(sc);
-            return sca;
+            return new StringComArray(_controller.RecordsFormatted);
         }
     }
 
     /// <property/>
     public StringComArray Tracks {
         get {
-            StringCollection sc = _controller.TracksFormatted;
-            StringComArray sca = new StringComArray(sc);
-            return sca;
+            return new StringComArray(_controller.TracksFormatted);
         }
     }
 
@@ -883,7 +877,7 @@ public class CameoControl : UserControl {
         if(this.DesignMode) return;
         // Key values 37 to 40 are the Windows virtual keys Left, Up, Right and Down. Their key-up
         // is forwarded to the host as a key-down.
-        if(e.KeyValue>=37 && e.KeyValue<=40) OnComPreviewKeyDown(new PreviewKeyDownEventArgs(e.KeyData));
+        if(e.KeyCode>=Keys.Left && e.KeyCode<=Keys.Down) OnComPreviewKeyDown(new PreviewKeyDownEventArgs(e.KeyData));
     }
 
     private void cameo_VideoStatus(object sender, _ICameoEvents_VideoStatusEvent e) {
