@@ -23,14 +23,14 @@ namespace Ixdalin.VideoSDK.Timeline
             {
                 throw new ArgumentNullException("Bitmap", "Bitmap cannot be null!");
             }
-            int num2 = bounds.Left;
+            int boundsLeft = bounds.Left;
             int right = bounds.Right;
             int top = bounds.Top;
             int bottom = bounds.Bottom;
             GraphicsPath path = new GraphicsPath();
             for (int i = top; i < bottom; i++)
             {
-                for (left = num2; left < right; left++)
+                for (left = boundsLeft; left < right; left++)
                 {
                     Color color = bitmap.GetPixel(left, i);
                     if (color.ToArgb() != transparencyColor.ToArgb())
@@ -45,7 +45,7 @@ namespace Ixdalin.VideoSDK.Timeline
                         }
                         // Example: bounds starting at (32,0) and a run over x 40 to 44 on row 3
                         // give the rectangle (8,3,5,1).
-                        Rectangle rect = new Rectangle(x - num2, i - top, left - x, 1);
+                        Rectangle rect = new Rectangle(x - boundsLeft, i - top, left - x, 1);
                         path.AddRectangle(rect);
                     }
                 }

@@ -12,15 +12,15 @@ namespace Ixdalin.VideoSDK.Timeline
         /// </summary>
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            object obj2 = value;
+            object result = value;
             using (ImageView view = new ImageView())
             {
                 if (view.ShowDialog() == DialogResult.OK)
                 {
-                    obj2 = view.SelectedImage;
+                    result = view.SelectedImage;
                 }
             }
-            return obj2;
+            return result;
         }
 
         public override System.Drawing.Design.UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
