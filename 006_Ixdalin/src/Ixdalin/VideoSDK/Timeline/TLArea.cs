@@ -345,26 +345,26 @@ namespace Ixdalin.VideoSDK.Timeline
                     }
                     else
                     {
-                        bool flag = false;
+                        bool rowFound = false;
                         int i;
                         lock (this.mouseLock)
                         {
-                            int num = this.scale.Height;
+                            int rowTop = this.scale.Height;
                             for (i = 0; i < this.tlItems.Count; i++)
                             {
-                                if (num <= this.mouseY && this.mouseY < this.tlItems[i].m_height + num)
+                                if (rowTop <= this.mouseY && this.mouseY < this.tlItems[i].m_height + rowTop)
                                 {
-                                    flag = true;
+                                    rowFound = true;
                                     break;
                                 }
                                 if (i == this.tlItems.Count - 1)
                                 {
                                     break;
                                 }
-                                num += this.tlItems[i].m_height;
+                                rowTop += this.tlItems[i].m_height;
                             }
                         }
-                        if (flag)
+                        if (rowFound)
                         {
                             result = new TLLineCollection(this.tlItems[i].FirstLine);
                         }
@@ -544,15 +544,15 @@ namespace Ixdalin.VideoSDK.Timeline
                 lock (this.tlItems)
                 {
                     bool anyItemHidden = false;
-                    int num = this.scale.Height;
+                    int itemTop = this.scale.Height;
                     for (int i = scrollbar.Value; i < this.tlItems.Count; i++)
                     {
-                        tlItems[i].m_top = num;
-                        num += this.tlItems[i].m_height;
+                        tlItems[i].m_top = itemTop;
+                        itemTop += this.tlItems[i].m_height;
                         this.tlItems[i].Paint(e);
                         // The item that crosses the bottom is painted before the loop stops, so a
                         // partly visible row is still drawn.
-                        if (num - tlItems[i].m_height > this.Height - TimelineScale.Height)
+                        if (itemTop - tlItems[i].m_height > this.Height - TimelineScale.Height)
                         {
                             anyItemHidden = true;
                             break;
@@ -573,50 +573,50 @@ namespace Ixdalin.VideoSDK.Timeline
                     TimeInterval timeInterval = this.TimelineScale.m_time;
                     if (!(this.TimelineScale.Position < timeInterval.begin) && !(this.TimelineScale.Position > timeInterval.end))
                     {
-                        int num2 = this.TimelineScale.toX(this.TimelineScale.Position);
-                        graphics.FillRectangle(this.TLAppearanceProvider.HarilineBrush, num2, this.TimelineScale.Height, 1, this.Height - this.TimelineScale.Height);
+                        int positionX = this.TimelineScale.toX(this.TimelineScale.Position);
+                        graphics.FillRectangle(this.TLAppearanceProvider.HarilineBrush, positionX, this.TimelineScale.Height, 1, this.Height - this.TimelineScale.Height);
                     }
                     if (this.selectionModeActive)
                     {
-                        int num3;
-                        int num4;
+                        int selectionLeft;
+                        int selectionRight;
                         if (this.selectionEnd > this.selectionStart)
                         {
-                            num3 = this.TimelineScale.toX(this.selectionStart);
-                            num4 = this.TimelineScale.toX(this.selectionEnd);
+                            selectionLeft = this.TimelineScale.toX(this.selectionStart);
+                            selectionRight = this.TimelineScale.toX(this.selectionEnd);
                         }
                         else
                         {
-                            num4 = this.TimelineScale.toX(this.selectionStart);
-                            num3 = this.TimelineScale.toX(this.selectionEnd);
+                            selectionRight = this.TimelineScale.toX(this.selectionStart);
+                            selectionLeft = this.TimelineScale.toX(this.selectionEnd);
                         }
                         // Selection pixel edges are limited to [0, Width] so the rectangle never
                         // has a negative width.
-                        if (num3 < 0)
+                        if (selectionLeft < 0)
                         {
-                            num3 = 0;
+                            selectionLeft = 0;
                         }
-                        else if (num3 > this.Width)
+                        else if (selectionLeft > this.Width)
                         {
-                            num3 = this.Width;
+                            selectionLeft = this.Width;
                         }
-                        if (num4 > this.Width)
+                        if (selectionRight > this.Width)
                         {
-                            num4 = this.Width;
+                            selectionRight = this.Width;
                         }
-                        else if (num4 < 0)
+                        else if (selectionRight < 0)
                         {
-                            num4 = 0;
+                            selectionRight = 0;
                         }
-                        graphics.FillRectangle(this.TLAppearanceProvider.MarkBrushSelection, num3, this.scale.Height, num4 - num3, this.Height - this.scale.Height);
+                        graphics.FillRectangle(this.TLAppearanceProvider.MarkBrushSelection, selectionLeft, this.scale.Height, selectionRight - selectionLeft, this.Height - this.scale.Height);
                         if (this.searchStarted)
                         {
                             if (this.searchIntern)
                             {
-                                int num5 = 0;
+                                int progressSum = 0;
                                 for (int j = 0; j < this.tlItems.Count; j++)
                                 {
-                                    num5 += this.tlItems[j].Progress;
+                                    progressSum += this.tlItems[j].Progress;
                                 }
                                 if (this.tlItems.Count == 0)
                                 {
@@ -627,7 +627,7 @@ namespace Ixdalin.VideoSDK.Timeline
                                     // Internal progress is the mean of the item progress values.
                                     // Example: 40, 80 and 90 give 70. An empty set gives 0.
                                     // Reaching 100 ends the search.
-                                    this.searchProgress = num5 / this.tlItems.Count;
+                                    this.searchProgress = progressSum / this.tlItems.Count;
                                 }
                                 if (this.searchProgress >= 100)
                                 {
@@ -639,13 +639,13 @@ namespace Ixdalin.VideoSDK.Timeline
                                 // The progress overlay covers the part not yet searched. Forward,
                                 // its left edge moves right: at 70% over 200 px, it starts 140 px
                                 // in.
-                                num3 += (int)((double)(num4 - num3) * ((double)this.searchProgress / 100.0));
-                                graphics.FillRectangle(this.TLAppearanceProvider.ProgressBrush, num3, this.scale.Height, num4 - num3, this.Height - this.scale.Height);
+                                selectionLeft += (int)((double)(selectionRight - selectionLeft) * ((double)this.searchProgress / 100.0));
+                                graphics.FillRectangle(this.TLAppearanceProvider.ProgressBrush, selectionLeft, this.scale.Height, selectionRight - selectionLeft, this.Height - this.scale.Height);
                             }
                             else
                             {
-                                num4 -= (int)((double)(num4 - num3) * ((double)this.searchProgress / 100.0));
-                                graphics.FillRectangle(this.TLAppearanceProvider.ProgressBrush, num3, this.scale.Height, num4 - num3, this.Height - this.scale.Height);
+                                selectionRight -= (int)((double)(selectionRight - selectionLeft) * ((double)this.searchProgress / 100.0));
+                                graphics.FillRectangle(this.TLAppearanceProvider.ProgressBrush, selectionLeft, this.scale.Height, selectionRight - selectionLeft, this.Height - this.scale.Height);
                             }
                         }
                     }
@@ -787,18 +787,18 @@ namespace Ixdalin.VideoSDK.Timeline
                             break;
                         case TLLineCollection.Action.Remove:
                             {
-                                int num = 0;
+                                int itemIndex = 0;
                                 // Collapsed mode has only item 0. It is disposed and removed once
                                 // its last line is gone.
-                                for (int l = 0; l < this.tlItems[num].lines.Count; l++)
+                                for (int l = 0; l < this.tlItems[itemIndex].lines.Count; l++)
                                 {
-                                    if (this.tlItems[num].lines[l] == line)
+                                    if (this.tlItems[itemIndex].lines[l] == line)
                                     {
-                                        this.tlItems[num].lines.RemoveAt(l);
-                                        if (this.tlItems[num].lines.Count == 0)
+                                        this.tlItems[itemIndex].lines.RemoveAt(l);
+                                        if (this.tlItems[itemIndex].lines.Count == 0)
                                         {
-                                            this.tlItems[num].Dispose();
-                                            this.tlItems.RemoveAt(num);
+                                            this.tlItems[itemIndex].Dispose();
+                                            this.tlItems.RemoveAt(itemIndex);
                                             break;
                                         }
                                     }
@@ -869,16 +869,16 @@ namespace Ixdalin.VideoSDK.Timeline
                     this.hoveredMarks = MarkTypes.No;
                     for (int i = 0; i < this.lines.Count; i++)
                     {
-                        int num;
+                        int bookmarkX;
                         for (int j = 0; j < this.lines[i].Marks.Count; j++)
                         {
                             MarkTypes type = this.lines[i].Marks[j].Type;
                             if (type == MarkTypes.Bookmark)
                             {
-                                num = this.TimelineScale.toX(this.lines[i].Marks[j].TimeInterval.Start.UTC);
+                                bookmarkX = this.TimelineScale.toX(this.lines[i].Marks[j].TimeInterval.Start.UTC);
                                 // Right click collects bookmarks within ±3 px of the cursor. If
                                 // several match, the last one scanned sets the position and text.
-                                if (this.mouseX - 3 <= num && num <= this.mouseX + 3)
+                                if (this.mouseX - 3 <= bookmarkX && bookmarkX <= this.mouseX + 3)
                                 {
                                     this.hoveredMarks |= this.lines[i].Marks[j].Type;
                                     this.hoveredPositionMouseDown = this.lines[i].Marks[j].TimeInterval.Start;
@@ -895,8 +895,8 @@ namespace Ixdalin.VideoSDK.Timeline
                                     MarkTypes type = current.Type;
                                     if (type == MarkTypes.Bookmark)
                                     {
-                                        num = this.TimelineScale.toX(current.TimeInterval.Start.UTC);
-                                        if (this.mouseX - 3 <= num && num <= this.mouseX + 3)
+                                        bookmarkX = this.TimelineScale.toX(current.TimeInterval.Start.UTC);
+                                        if (this.mouseX - 3 <= bookmarkX && bookmarkX <= this.mouseX + 3)
                                         {
                                             this.hoveredMarks |= current.Type;
                                             this.hoveredPositionMouseDown = current.TimeInterval.Start;
@@ -1055,15 +1055,15 @@ namespace Ixdalin.VideoSDK.Timeline
             // press will drag.
             if (e.Button == MouseButtons.None)
             {
-                int num = this.TimelineScale.toX(this.selectionStart);
-                int num2 = this.TimelineScale.toX(this.selectionEnd);
-                if (e.X - 5 <= num && num <= e.X + 5 && this.selectionStart != this.selectionEnd && this.selectionModeActive && !this.searchStarted)
+                int selectionStartX = this.TimelineScale.toX(this.selectionStart);
+                int selectionEndX = this.TimelineScale.toX(this.selectionEnd);
+                if (e.X - 5 <= selectionStartX && selectionStartX <= e.X + 5 && this.selectionStart != this.selectionEnd && this.selectionModeActive && !this.searchStarted)
                 {
                     this.Cursor = Cursors.SizeWE;
                     this.selectionStartHovered = true;
                     this.selectionEndHovered = false;
                 }
-                else if (e.X - 5 <= num2 && num2 <= e.X + 5 && this.selectionStart != this.selectionEnd && this.selectionModeActive && !this.searchStarted)
+                else if (e.X - 5 <= selectionEndX && selectionEndX <= e.X + 5 && this.selectionStart != this.selectionEnd && this.selectionModeActive && !this.searchStarted)
                 {
                     this.Cursor = Cursors.SizeWE;
                     this.selectionStartHovered = false;
@@ -1233,8 +1233,8 @@ namespace Ixdalin.VideoSDK.Timeline
             this.lastSearch = DateTime.Now;
             // The floor five years back doubles as a sentinel: if it is unchanged after the scan,
             // no mark was found and nothing is seeked.
-            UInt64 num2 = Time.getms2000(DateTime.Now.AddYears(-5));
-            UInt64 num3 = num2;
+            UInt64 nearestMs = Time.getms2000(DateTime.Now.AddYears(-5));
+            UInt64 sentinelMs = nearestMs;
             for (int i = 0; i < this.tlItems.Count; i++)
             {
                 TLItem tLItem = this.tlItems[i];
@@ -1246,9 +1246,9 @@ namespace Ixdalin.VideoSDK.Timeline
                         TLMark tLMark = iLine.Marks[k] as TLMark;
                         // (Type & mark) == Type means every flag of the mark must be in the
                         // filter, so a filter of No matches only marks of type No.
-                        if ((tLMark.Type & mark) == tLMark.Type && tLMark.StartUTCMsec2000Offset > num2 && tLMark.StartUTCMsec2000Offset < baseMilliseconds)
+                        if ((tLMark.Type & mark) == tLMark.Type && tLMark.StartUTCMsec2000Offset > nearestMs && tLMark.StartUTCMsec2000Offset < baseMilliseconds)
                         {
-                            num2 = tLMark.StartUTCMsec2000Offset;
+                            nearestMs = tLMark.StartUTCMsec2000Offset;
                         }
                     }
                     for (int l = 0; l < this.tlItems[i].lines[j].Tracks.Count; l++)
@@ -1257,18 +1257,18 @@ namespace Ixdalin.VideoSDK.Timeline
                         for (int m = 0; m < hopBuffer.Count; m++)
                         {
                             TLMark tLMark = hopBuffer[m] as TLMark;
-                            if ((tLMark.Type & mark) == tLMark.Type && (tLMark.Type & this.TLAppearanceProvider.TimelineSearchFilter) == tLMark.Type && tLMark.StartUTCMsec2000Offset > num2 && tLMark.StartUTCMsec2000Offset < baseMilliseconds)
+                            if ((tLMark.Type & mark) == tLMark.Type && (tLMark.Type & this.TLAppearanceProvider.TimelineSearchFilter) == tLMark.Type && tLMark.StartUTCMsec2000Offset > nearestMs && tLMark.StartUTCMsec2000Offset < baseMilliseconds)
                             {
-                                num2 = tLMark.StartUTCMsec2000Offset;
+                                nearestMs = tLMark.StartUTCMsec2000Offset;
                             }
                         }
                     }
                 }
             }
-            if (num2 != num3)
+            if (nearestMs != sentinelMs)
             {
-                DateTime dateTime = Time.getTime(num2);
-                if (this.m_playbackSpeed <= 0 && baseMilliseconds <= num2)
+                DateTime dateTime = Time.getTime(nearestMs);
+                if (this.m_playbackSpeed <= 0 && baseMilliseconds <= nearestMs)
                 {
                     if (pauseAfterLastMark)
                     {
@@ -1288,8 +1288,8 @@ namespace Ixdalin.VideoSDK.Timeline
         {
             DateTime date = this.TimelineScale.Position;
             UInt64 baseMilliseconds = Time.getms2000(date);
-            UInt64 num2 = Time.getms2000(DateTime.Now.AddYears(-5));
-            UInt64 num3 = num2;
+            UInt64 nearestMs = Time.getms2000(DateTime.Now.AddYears(-5));
+            UInt64 sentinelMs = nearestMs;
             for (int i = 0; i < this.tlItems.Count; i++)
             {
                 TLItem tLItem = this.tlItems[i];
@@ -1299,9 +1299,9 @@ namespace Ixdalin.VideoSDK.Timeline
                     for (int k = 0; k < iLine.Marks.Count; k++)
                     {
                         IMark iMark = iLine.Marks[k];
-                        if ((iMark.Type & mark) == iMark.Type && iMark.TimeInterval.EndUTCMsec2000 > num2 && iMark.TimeInterval.EndUTCMsec2000 < baseMilliseconds)
+                        if ((iMark.Type & mark) == iMark.Type && iMark.TimeInterval.EndUTCMsec2000 > nearestMs && iMark.TimeInterval.EndUTCMsec2000 < baseMilliseconds)
                         {
-                            num2 = iMark.TimeInterval.EndUTCMsec2000;
+                            nearestMs = iMark.TimeInterval.EndUTCMsec2000;
                         }
                     }
                     for (int l = 0; l < this.tlItems[i].lines[j].Tracks.Count; l++)
@@ -1310,18 +1310,18 @@ namespace Ixdalin.VideoSDK.Timeline
                         for (int m = 0; m < hopBuffer.Count; m++)
                         {
                             IMark iMark = hopBuffer[m];
-                            if ((iMark.Type & mark) == iMark.Type && (iMark.Type & this.TLAppearanceProvider.TimelineSearchFilter) == iMark.Type && iMark.TimeInterval.EndUTCMsec2000 > num2 && iMark.TimeInterval.EndUTCMsec2000 < baseMilliseconds)
+                            if ((iMark.Type & mark) == iMark.Type && (iMark.Type & this.TLAppearanceProvider.TimelineSearchFilter) == iMark.Type && iMark.TimeInterval.EndUTCMsec2000 > nearestMs && iMark.TimeInterval.EndUTCMsec2000 < baseMilliseconds)
                             {
-                                num2 = iMark.TimeInterval.EndUTCMsec2000;
+                                nearestMs = iMark.TimeInterval.EndUTCMsec2000;
                             }
                         }
                     }
                 }
             }
-            if (num2 != num3)
+            if (nearestMs != sentinelMs)
             {
-                DateTime dateTime = Time.getTime(num2);
-                if (this.m_playbackSpeed <= 0 && baseMilliseconds <= num2)
+                DateTime dateTime = Time.getTime(nearestMs);
+                if (this.m_playbackSpeed <= 0 && baseMilliseconds <= nearestMs)
                 {
                     return;
                 }
@@ -1358,8 +1358,8 @@ namespace Ixdalin.VideoSDK.Timeline
             }
             baseMilliseconds = Time.getms2000(date);
             this.lastSearch = DateTime.Now;
-            UInt64 num2 = Time.getms2000(DateTime.Now.AddYears(5));
-            UInt64 num3 = num2;
+            UInt64 nearestMs = Time.getms2000(DateTime.Now.AddYears(5));
+            UInt64 sentinelMs = nearestMs;
             for (int i = 0; i < this.tlItems.Count; i++)
             {
                 TLItem tLItem = this.tlItems[i];
@@ -1369,9 +1369,9 @@ namespace Ixdalin.VideoSDK.Timeline
                     for (int k = 0; k < iLine.Marks.Count; k++)
                     {
                         TLMark tLMark = iLine.Marks[k] as TLMark;
-                        if ((tLMark.Type & mark) == tLMark.Type && tLMark.StartUTCMsec2000Offset < num2 && tLMark.StartUTCMsec2000Offset > baseMilliseconds)
+                        if ((tLMark.Type & mark) == tLMark.Type && tLMark.StartUTCMsec2000Offset < nearestMs && tLMark.StartUTCMsec2000Offset > baseMilliseconds)
                         {
-                            num2 = tLMark.StartUTCMsec2000Offset;
+                            nearestMs = tLMark.StartUTCMsec2000Offset;
                         }
                     }
                     for (int l = 0; l < this.tlItems[i].lines[j].Tracks.Count; l++)
@@ -1380,17 +1380,17 @@ namespace Ixdalin.VideoSDK.Timeline
                         for (int m = 0; m < hopBuffer.Count; m++)
                         {
                             TLMark tLMark = hopBuffer[m] as TLMark;
-                            if ((tLMark.Type & mark) == tLMark.Type && (tLMark.Type & this.TLAppearanceProvider.TimelineSearchFilter) == tLMark.Type && tLMark.StartUTCMsec2000Offset < num2 && tLMark.StartUTCMsec2000Offset > baseMilliseconds)
+                            if ((tLMark.Type & mark) == tLMark.Type && (tLMark.Type & this.TLAppearanceProvider.TimelineSearchFilter) == tLMark.Type && tLMark.StartUTCMsec2000Offset < nearestMs && tLMark.StartUTCMsec2000Offset > baseMilliseconds)
                             {
-                                num2 = tLMark.StartUTCMsec2000Offset;
+                                nearestMs = tLMark.StartUTCMsec2000Offset;
                             }
                         }
                     }
                 }
             }
-            if (num2 != num3)
+            if (nearestMs != sentinelMs)
             {
-                DateTime dateTime = Time.getTime(num2);
+                DateTime dateTime = Time.getTime(nearestMs);
                 // Seeks are skipped only when pauseAfterLastMark is set, playback is not in
                 // reverse, and the target is not ahead of the position.
                 if (this.m_playbackSpeed >= 0 && date >= dateTime)
@@ -1782,18 +1782,18 @@ namespace Ixdalin.VideoSDK.Timeline
         {
             if (this.scrollbar.Value > 0)
             {
-                int num = this.scale.Height;
+                int itemTop = this.scale.Height;
                 int i = this.scrollbar.Value;
                 for (; i < this.tlItems.Count; i++)
                 {
-                    this.tlItems[i].m_top = num;
-                    num += this.tlItems[i].m_height;
-                    if (num - this.tlItems[i].m_height > this.Height - this.TimelineScale.Height)
+                    this.tlItems[i].m_top = itemTop;
+                    itemTop += this.tlItems[i].m_height;
+                    if (itemTop - this.tlItems[i].m_height > this.Height - this.TimelineScale.Height)
                     {
                         break;
                     }
                 }
-                if (i == this.tlItems.Count && num < this.Height - this.TimelineScale.Height)
+                if (i == this.tlItems.Count && itemTop < this.Height - this.TimelineScale.Height)
                 {
                     this.scrollbar.Value--;
                     this.Invalidate();
