@@ -1867,8 +1867,8 @@ namespace Ixdalin.VideoSDK.Timeline
         {
             Microsoft.Win32.RECT rect = new Microsoft.Win32.RECT(this.ClientRectangle);
             // Shifts the client area contents by -x horizontally with the native ScrollWindowEx
-            // call, passing flag 0x0002.
-            Microsoft.Win32.Api.ScrollWindowEx(this.Handle, -x, 0, rect, rect, 0, null, 0x0002);
+            // call, passing flag SW_INVALIDATE.
+            Microsoft.Win32.Api.ScrollWindowEx(this.Handle, -x, 0, rect, rect, 0, null, (int)Microsoft.Win32.ScrollFlags.SW_INVALIDATE);
         }
         private void scale_Scroll(int x)
         {
