@@ -107,9 +107,9 @@ namespace Ixdalin.VideoSDK.Timeline
                         ss.AddEventFilter(EventTypeEnum.eteRelay);
                     }
                 }
-                catch (Exception exception2)
+                catch (Exception exception)
                 {
-                    this.PrintMessage(exception2.ToString() + ": EventTypeEnum.eteRelay");
+                    this.PrintMessage(exception.ToString() + ": EventTypeEnum.eteRelay");
                 }
                 try
                 {
@@ -118,9 +118,9 @@ namespace Ixdalin.VideoSDK.Timeline
                         ss.AddEventFilter(EventTypeEnum.eteSystem);
                     }
                 }
-                catch (Exception exception3)
+                catch (Exception exception)
                 {
-                    this.PrintMessage(exception3.ToString() + ": EventTypeEnum.eteSystem");
+                    this.PrintMessage(exception.ToString() + ": EventTypeEnum.eteSystem");
                 }
                 try
                 {
@@ -129,9 +129,9 @@ namespace Ixdalin.VideoSDK.Timeline
                         ss.AddEventFilter(EventTypeEnum.eteMotion);
                     }
                 }
-                catch (Exception exception4)
+                catch (Exception exception)
                 {
-                    this.PrintMessage(exception4.ToString() + ": EventTypeEnum.eteMotion");
+                    this.PrintMessage(exception.ToString() + ": EventTypeEnum.eteMotion");
                 }
                 try
                 {
@@ -141,9 +141,9 @@ namespace Ixdalin.VideoSDK.Timeline
                         ss.AddEventFilter(EventTypeEnum.eteVideoLoss);
                     }
                 }
-                catch (Exception exception5)
+                catch (Exception exception)
                 {
-                    this.PrintMessage(exception5.ToString() + ": EventTypeEnum.eteVideoLoss");
+                    this.PrintMessage(exception.ToString() + ": EventTypeEnum.eteVideoLoss");
                 }
                 try
                 {
@@ -152,50 +152,50 @@ namespace Ixdalin.VideoSDK.Timeline
                         ss.AddEventFilter(EventTypeEnum.eteVideoSignal);
                     }
                 }
-                catch (Exception exception6)
+                catch (Exception exception)
                 {
-                    this.PrintMessage(exception6.ToString() + ": EventTypeEnum.eteVideoSignal");
+                    this.PrintMessage(exception.ToString() + ": EventTypeEnum.eteVideoSignal");
                 }
             }
             try
             {
                 ss.AddEventFilter(EventTypeEnum.eteAudioRecorded);
             }
-            catch (Exception exception7)
+            catch (Exception exception)
             {
-                this.PrintMessage(exception7.ToString() + ": EventTypeEnum.eteAudioRecorded");
+                this.PrintMessage(exception.ToString() + ": EventTypeEnum.eteAudioRecorded");
             }
             try
             {
                 ss.AddEventFilter(EventTypeEnum.eteNone);
             }
-            catch (Exception exception8)
+            catch (Exception exception)
             {
-                this.PrintMessage(exception8.ToString() + ": EventTypeEnum.eteNone");
+                this.PrintMessage(exception.ToString() + ": EventTypeEnum.eteNone");
             }
             try
             {
                 ss.AddEventFilter(EventTypeEnum.eteProtected);
             }
-            catch (Exception exception9)
+            catch (Exception exception)
             {
-                this.PrintMessage(exception9.ToString() + ": EventTypeEnum.eteProtected");
+                this.PrintMessage(exception.ToString() + ": EventTypeEnum.eteProtected");
             }
             try
             {
                 ss.AddEventFilter(EventTypeEnum.eteBookmark);
             }
-            catch (Exception exception10)
+            catch (Exception exception)
             {
-                this.PrintMessage(exception10.ToString() + ": EventTypeEnum.eteBookmark");
+                this.PrintMessage(exception.ToString() + ": EventTypeEnum.eteBookmark");
             }
             try
             {
                 ss.AddEventFilter(EventTypeEnum.eteVideoRecorded);
             }
-            catch (Exception exception11)
+            catch (Exception exception)
             {
-                this.PrintMessage(exception11.ToString() + ": EventTypeEnum.eteVideoRecorded");
+                this.PrintMessage(exception.ToString() + ": EventTypeEnum.eteVideoRecorded");
             }
         }
 
@@ -206,68 +206,68 @@ namespace Ixdalin.VideoSDK.Timeline
         /// </summary>
         private void AddResult(SearchResult Result)
         {
-            MarkTypes no = MarkTypes.No;
+            MarkTypes markType = MarkTypes.No;
             switch (Result.EventType)
             {
                 // Several event types share one MarkTypes value: contact, relay and system all
                 // give InputAlarmRecording, and video loss and signal both give
                 // VideoLossRecording. Their marks therefore end up in the same sorted list.
                 case EventTypeEnum.eteAudioRecorded:
-                    no = MarkTypes.Audio;
+                    markType = MarkTypes.Audio;
                     break;
 
                 case EventTypeEnum.eteContact:
-                    no = MarkTypes.InputAlarmRecording;
+                    markType = MarkTypes.InputAlarmRecording;
                     break;
 
                 case EventTypeEnum.eteMotion:
-                    no = MarkTypes.MotionRecording;
+                    markType = MarkTypes.MotionRecording;
                     break;
 
                 case EventTypeEnum.eteNone:
-                    no = MarkTypes.NoRecording;
+                    markType = MarkTypes.NoRecording;
                     break;
 
                 case EventTypeEnum.eteProtected:
-                    no = MarkTypes.Protected;
+                    markType = MarkTypes.Protected;
                     break;
 
                 case EventTypeEnum.eteRelay:
-                    no = MarkTypes.InputAlarmRecording;
+                    markType = MarkTypes.InputAlarmRecording;
                     break;
 
                 case EventTypeEnum.eteSystem:
-                    no = MarkTypes.InputAlarmRecording;
+                    markType = MarkTypes.InputAlarmRecording;
                     break;
 
                 case EventTypeEnum.eteVideoLoss:
-                    no = MarkTypes.VideoLossRecording;
+                    markType = MarkTypes.VideoLossRecording;
                     break;
 
                 case EventTypeEnum.eteVideoRecorded:
-                    no = MarkTypes.NormalRecording;
+                    markType = MarkTypes.NormalRecording;
                     break;
 
                 case EventTypeEnum.eteVideoSignal:
-                    no = MarkTypes.VideoLossRecording;
+                    markType = MarkTypes.VideoLossRecording;
                     break;
 
                 case EventTypeEnum.eteBookmark:
-                    no = MarkTypes.Bookmark;
+                    markType = MarkTypes.Bookmark;
                     break;
             }
-            if (no != MarkTypes.No)
+            if (markType != MarkTypes.No)
             {
-                TLMark item = new TLMark(no, new TimeInterval64(Result.StartTime, Result.EndTime), Result.Text);
+                TLMark item = new TLMark(markType, new TimeInterval64(Result.StartTime, Result.EndTime), Result.Text);
                 this.UpdateRange(item, ref m_firstEvent, ref m_lastEvent);
                 this.m_hopBufferNew.Add(item);
                 TLMarkCollection result = null;
                 // Create the list for a kind on its first result, so the dictionary holds only
                 // kinds that produced at least one mark.
-                if (!this.m_hopBufferSortedNew.TryGetValue(no, out result))
+                if (!this.m_hopBufferSortedNew.TryGetValue(markType, out result))
                 {
                     result = new TLMarkCollection();
-                    this.m_hopBufferSortedNew.Add(no, result);
+                    this.m_hopBufferSortedNew.Add(markType, result);
                 }
                 result.Add(item);
             }
@@ -489,16 +489,16 @@ namespace Ixdalin.VideoSDK.Timeline
                     {
                         // Absolute distance in ticks. 300,000,000 ticks is 30 seconds, so
                         // scrubbing within ±30 s of the last search starts no new one.
-                        long num = 0L;
+                        long distance = 0L;
                         if (this.m_posmTickLastSearch > value.Ticks)
                         {
-                            num = this.m_posmTickLastSearch - value.Ticks;
+                            distance = this.m_posmTickLastSearch - value.Ticks;
                         }
                         else
                         {
-                            num = value.Ticks - this.m_posmTickLastSearch;
+                            distance = value.Ticks - this.m_posmTickLastSearch;
                         }
-                        if (num < 300000000L)
+                        if (distance < 300000000L)
                         {
                             return;
                         }
@@ -549,27 +549,27 @@ namespace Ixdalin.VideoSDK.Timeline
                     {
                         TLMarkCollection markz = this.m_hopBufferSorted[types];
                         markz.SortByStart();
-                        TLMark mark = null;
-                        TLMark mark2 = null;
+                        TLMark first = null;
+                        TLMark last = null;
                         if (markz.Count > 11)
                         {
-                            mark = markz[4] as TLMark;
-                            mark2 = markz[markz.Count - 5] as TLMark;
+                            first = markz[4] as TLMark;
+                            last = markz[markz.Count - 5] as TLMark;
                         }
                         else if (markz.Count > 2)
                         {
-                            mark = markz[0] as TLMark;
-                            mark2 = markz[markz.Count - 1] as TLMark;
+                            first = markz[0] as TLMark;
+                            last = markz[markz.Count - 1] as TLMark;
                         }
                         // m_firstEvent and m_lastEvent are dereferenced here, so they must already
                         // be set. AddResult sets them for any list that has marks.
-                        if ((mark != null) && (mark.StartUTCMsec2000Offset > this.m_firstEvent.StartUTCMsec2000Offset))
+                        if ((first != null) && (first.StartUTCMsec2000Offset > this.m_firstEvent.StartUTCMsec2000Offset))
                         {
-                            this.m_firstEvent = mark;
+                            this.m_firstEvent = first;
                         }
-                        if ((mark2 != null) && (mark2.EndUTCMsec2000Offset < this.m_lastEvent.EndUTCMsec2000Offset))
+                        if ((last != null) && (last.EndUTCMsec2000Offset < this.m_lastEvent.EndUTCMsec2000Offset))
                         {
-                            this.m_lastEvent = mark2;
+                            this.m_lastEvent = last;
                         }
                     }
                 }
