@@ -8,11 +8,11 @@ namespace Ixdalin.VideoSDK.Timeline
     internal partial class TLHopSearch : IDisposable
     {
         /// <summary>
-        /// 0x23c34600 is 600,000,000 ticks of 100 ns, which is 60 seconds. Position compares it
+        /// One minute in ticks of 100 ns (600,000,000). Position compares it
         /// against the time elapsed since the last search.
         /// </summary>
-        private static long s_minuteTick = 0x23c34600L;
-        private static int s_numEvents = 0x4b;
+        private static long s_minuteTick = TimeSpan.TicksPerMinute;
+        private static int s_numEvents = 75;
         private static PlaybackController s_playbackController = null;
         /// <summary>
         /// DateTime ticks of the playback position at which the last search was started. Position
